@@ -7,6 +7,7 @@
  */
 using UnityEngine;
 
+public delegate void AdDelegate(AAd.EService a_service, bool a_clicked);
 
 public class CAdManager : TSingleton<CAdManager>
 {

@@ -136,28 +136,28 @@ public class CBrush : CSprite {
 				l_type = 0;
 			} else if (l_analysis == 1) {
 				l_type = 1;
-				l_rotate = neighborRotation * CBlock.DEGREE_90;
+				l_rotate = neighborRotation * CMath.ANGLE_90;
 			} else if (l_analysis == 2) {
 				if (neighbor == 5
 					|| neighbor == 10) {
 					l_type = 2;
-					l_rotate = neighborRotation * CBlock.DEGREE_90;
+					l_rotate = neighborRotation * CMath.ANGLE_90;
 				} else {
 					bool adjSelection = false;
 					if (neighbor == 6) {
-						l_rotate = CBlock.DEGREE_90;
+						l_rotate = CMath.ANGLE_90;
 						// Selection Check
 						adjSelection = l_grid.CellSelectedIs(l_col - 1, l_row + 1);
 					} else if (neighbor == 12) {
-						l_rotate = CBlock.DEGREE_180;
+						l_rotate = CMath.ANGLE_180;
 						// Selection Check
 						adjSelection = l_grid.CellSelectedIs(l_col - 1, l_row - 1);
 					} else if (neighbor == 9) {
-						l_rotate = CBlock.DEGREE_270;
+						l_rotate = CMath.ANGLE_270;
 						// Selection Check
 						adjSelection = l_grid.CellSelectedIs(l_col + 1, l_row - 1);
 					} else {
-						l_rotate = CBlock.DEGREE_0;
+						l_rotate = CMath.ANGLE_0;
 						// Selection Check
 						adjSelection = l_grid.CellSelectedIs(l_col + 1, l_row + 1);
 					}
@@ -170,22 +170,22 @@ public class CBrush : CSprite {
 			} else if (l_analysis == 3) {
 				bool adjSelection0 = false, adjSelection1 = false;
 				if (neighbor == 14) {
-					l_rotate = CBlock.DEGREE_90;
+					l_rotate = CMath.ANGLE_90;
 					// Selection Check
 					adjSelection0 = l_grid.CellSelectedIs(l_col - 1, l_row - 1);
 					adjSelection1 = l_grid.CellSelectedIs(l_col - 1, l_row + 1);
 				} else if (neighbor == 13) {
-					l_rotate = CBlock.DEGREE_180;
+					l_rotate = CMath.ANGLE_180;
 					// Selection Check
 					adjSelection0 = l_grid.CellSelectedIs(l_col + 1, l_row - 1);
 					adjSelection1 = l_grid.CellSelectedIs(l_col - 1, l_row - 1);
 				} else if (neighbor == 11) {
-					l_rotate = CBlock.DEGREE_270;
+					l_rotate = CMath.ANGLE_270;
 					// Selection Check
 					adjSelection0 = l_grid.CellSelectedIs(l_col + 1, l_row + 1);
 					adjSelection1 = l_grid.CellSelectedIs(l_col + 1, l_row - 1);
 				} else {
-					l_rotate = CBlock.DEGREE_0;
+					l_rotate = CMath.ANGLE_0;
 					// Selection Check
 					adjSelection0 = l_grid.CellSelectedIs(l_col - 1, l_row + 1);
 					adjSelection1 = l_grid.CellSelectedIs(l_col + 1, l_row + 1);
@@ -209,30 +209,30 @@ public class CBrush : CSprite {
 					l_type = CBrush.TYPE_NEIGHBOR_4_0;
 				} else if (l_analysisCorner == 1) {
 					l_type = CBrush.TYPE_NEIGHBOR_4_1;
-					l_rotate = cornerAdjNeighborRotation * CBlock.DEGREE_90;
+					l_rotate = cornerAdjNeighborRotation * CMath.ANGLE_90;
 				} else if (l_analysisCorner == 2) {
 					if (cornerAdjNeighbor == 5
 						|| cornerAdjNeighbor == 10) {
 						l_type = CBrush.TYPE_NEIGHBOR_4_2b;
-						l_rotate = cornerAdjNeighborRotation * CBlock.DEGREE_90;
+						l_rotate = cornerAdjNeighborRotation * CMath.ANGLE_90;
 					} else {
 						l_type = CBrush.TYPE_NEIGHBOR_4_2a;
 						if (cornerAdjNeighbor == 6) {
-							l_rotate = CBlock.DEGREE_90;
+							l_rotate = CMath.ANGLE_90;
 						} else if (cornerAdjNeighbor == 12) {
-							l_rotate = CBlock.DEGREE_180;
+							l_rotate = CMath.ANGLE_180;
 						} else if (cornerAdjNeighbor == 9) {
-							l_rotate = CBlock.DEGREE_270;
+							l_rotate = CMath.ANGLE_270;
 						}
 					}
 				} else if (l_analysisCorner == 3) {
 					l_type = CBrush.TYPE_NEIGHBOR_4_3;
 					if (cornerAdjNeighbor == 14) {
-						l_rotate = CBlock.DEGREE_90;
+						l_rotate = CMath.ANGLE_90;
 					} else if (cornerAdjNeighbor == 13) {
-						l_rotate = CBlock.DEGREE_180;
+						l_rotate = CMath.ANGLE_180;
 					} else if (cornerAdjNeighbor == 11) {
-						l_rotate = CBlock.DEGREE_270;
+						l_rotate = CMath.ANGLE_270;
 					}
 				} else {
 					l_type = CBrush.TYPE_NEIGHBOR_4_4;

@@ -101,7 +101,7 @@ public class CExplosion : AActor {
 		m_brush.ColorSet(CBlock.SpriteColorGet(a_color));
 		m_brush.AlphaSet(ALPHA);
 		m_brush.ScaleSet(0f);
-		m_brush.Rotate(CBlock.DEGREE_0);
+		m_brush.Rotate(CMath.ANGLE_0);
 		Vector3 l_brushAxis = Vector3.zero;
 		m_scaleAxis = Vector3.zero;
 		m_scaleAxis.x = 1f;
@@ -109,18 +109,18 @@ public class CExplosion : AActor {
 		m_brushScaleOpposite = 0f;
 		switch (a_direction) {
 			case EDirection.LINE_HALF_RIGHT: break;
-			case EDirection.LINE_HALF_UP: m_brush.Rotate(CBlock.DEGREE_90); break;
-			case EDirection.LINE_HALF_LEFT: m_brush.Rotate(CBlock.DEGREE_180); break;
-			case EDirection.LINE_HALF_DOWN: m_brush.Rotate(CBlock.DEGREE_270); break;
+			case EDirection.LINE_HALF_UP: m_brush.Rotate(CMath.ANGLE_90); break;
+			case EDirection.LINE_HALF_LEFT: m_brush.Rotate(CMath.ANGLE_180); break;
+			case EDirection.LINE_HALF_DOWN: m_brush.Rotate(CMath.ANGLE_270); break;
 			case EDirection.SQUARE_FULL: m_scaleAxis.y = 1f; break;
 			case EDirection.SQUARE_HALF_RIGHT: l_brushAxis.x = -.5f; m_scaleAxis.y = 1f; break;
-			case EDirection.SQUARE_HALF_UP: l_brushAxis.y = -.5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_90); break;
-			case EDirection.SQUARE_HALF_LEFT: l_brushAxis.x = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_180); break;
-			case EDirection.SQUARE_HALF_DOWN: l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_270); break;
+			case EDirection.SQUARE_HALF_UP: l_brushAxis.y = -.5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_90); break;
+			case EDirection.SQUARE_HALF_LEFT: l_brushAxis.x = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_180); break;
+			case EDirection.SQUARE_HALF_DOWN: l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_270); break;
 			case EDirection.SQUARE_QUARTER_UP_RIGHT: l_brushAxis.x = -.5f; l_brushAxis.y = -.5f; m_scaleAxis.y = 1f; break;
-			case EDirection.SQUARE_QUARTER_UP_LEFT: l_brushAxis.x = .5f; l_brushAxis.y = -.5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_90); break;
-			case EDirection.SQUARE_QUARTER_DOWN_LEFT: l_brushAxis.x = .5f; l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_180); break;
-			case EDirection.SQUARE_QUARTER_DOWN_RIGHT: l_brushAxis.x = -.5f; l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CBlock.DEGREE_270); break;
+			case EDirection.SQUARE_QUARTER_UP_LEFT: l_brushAxis.x = .5f; l_brushAxis.y = -.5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_90); break;
+			case EDirection.SQUARE_QUARTER_DOWN_LEFT: l_brushAxis.x = .5f; l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_180); break;
+			case EDirection.SQUARE_QUARTER_DOWN_RIGHT: l_brushAxis.x = -.5f; l_brushAxis.y = .5f; m_scaleAxis.y = 1f; m_brush.Rotate(CMath.ANGLE_270); break;
 		}
 		m_transform.position = a_position;
 		m_brush.transform.localPosition = l_brushAxis;

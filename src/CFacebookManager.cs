@@ -5,6 +5,9 @@ using UnityEngine;
 using Facebook;
 using Facebook.MiniJSON;
 
+public delegate void LoginDelegate(bool a_succeed);
+public delegate void LeaderboardDelegate(bool a_succeed);
+
 public class CFacebookManager : TManagerSingleton<CFacebookManager>
 {
 	private const string DEBUG_PRINT_SCOPE = "FB";

@@ -225,7 +225,7 @@ public class CGameManager : TManagerSingleton<CGameManager> {
 	
 	private void AdInterstitialCompleted(AAd.EService a_service, bool a_clicked) {
 		string l_action = a_clicked ? "Clicked" : "Closed";
-		if (a_service == AAd.EService.MOBFOX) {
+		if (a_service == AAd.EService.AD_MOB) {
 			CAnalytics.EventLog("Ad_Interstitial_Mob",
 					"Ad_Action", l_action);
 		} else {

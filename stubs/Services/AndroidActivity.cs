@@ -1,0 +1,136 @@
+// Stand-in for the game's Android activity plug-in (the Java class CAndroid names), reached through AndroidJavaClass:
+// the primary interstitial ads (an asked one loads, a shown one closes, not clicked), the analytics calls (printed)
+// and the billing, which always answers unpaid. Answers reach the game's objects by SendMessage on the next frame.
+using UnityEngine;
+
+public static class AndroidActivity
+{
+    private const string AD_MANAGER = "CAdManager";
+    private const string STORE_MANAGER = "CStoreManager";
+
+    private sealed class State
+    {
+        public int session;
+        public bool adLoading;
+        public bool adLoaded;
+        public string[] products = new string[0];
+    }
+
+    private static State s_state;
+
+    private static State Current
+    {
+        get
+        {
+            int session = NextFrame.Session;
+            if (s_state == null || s_state.session != session)
+            {
+                s_state = new State { session = session };
+            }
+            return s_state;
+        }
+    }
+
+    private static void Answer(string a_object, string a_method, string a_value)
+    {
+        NextFrame.Post(() =>
+        {
+            GameObject target = GameObject.Find(a_object);
+            if (target != null)
+            {
+                target.SendMessage(a_method, a_value);
+            }
+        });
+    }
+
+    // ADS -------------------------------------------------------------
+    public static void Ad_interstitialLoad()
+    {
+        State state = Current;
+        if (state.adLoading || state.adLoaded)
+        {
+            return;
+        }
+        state.adLoading = true;
+        EngineHost.Print("ad: interstitial requested");
+        NextFrame.Post(() =>
+        {
+            state.adLoading = false;
+            state.adLoaded = true;
+            EngineHost.Print("ad: interstitial loaded");
+        });
+    }
+
+    public static bool Ad_interstitialLoadingIs()
+    {
+        return Current.adLoading;
+    }
+
+    public static bool Ad_interstitialLoadedIs()
+    {
+        return Current.adLoaded;
+    }
+
+    // With nothing loaded there is nothing to show, and the show ends at once, not clicked.
+    public static void Ad_interstitialShow()
+    {
+        State state = Current;
+        EngineHost.Print(state.adLoaded ? "ad: interstitial shown" : "ad: no interstitial loaded to show");
+        if (state.adLoaded)
+        {
+            state.adLoaded = false;
+            NextFrame.Post(() => EngineHost.Print("ad: interstitial closed, not clicked"));
+        }
+        Answer(AD_MANAGER, "InterstitialShown", "False");
+    }
+
+    // ANALYTICS -------------------------------------------------------
+    private static void Analytics(string a_method, params object[] a_arguments)
+    {
+        string line = "analytics: " + a_method;
+        foreach (object argument in a_arguments)
+        {
+            line += " " + argument;
+        }
+        EngineHost.Print(line);
+    }
+
+    public static void Flurry_startSession(string apiKey, string version) { Analytics(nameof(Flurry_startSession), apiKey, version); }
+    public static void Flurry_resumeSession(string apiKey) { Analytics(nameof(Flurry_resumeSession), apiKey); }
+    public static void Flurry_endSession() { Analytics(nameof(Flurry_endSession)); }
+    public static void Flurry_logEvent(string name) { Analytics(nameof(Flurry_logEvent), name); }
+    public static void Flurry_logEventWithParameter(string name, string key, string value) { Analytics(nameof(Flurry_logEventWithParameter), name, key, value); }
+    public static void Flurry_logTimedEvent(string name) { Analytics(nameof(Flurry_logTimedEvent), name); }
+    public static void Flurry_logTimedEventWithParameter(string name, string key, string value) { Analytics(nameof(Flurry_logTimedEventWithParameter), name, key, value); }
+    public static void Flurry_endTimedEvent(string name) { Analytics(nameof(Flurry_endTimedEvent), name); }
+    public static void Flurry_endTimedEventWithParameter(string name, string key, string value) { Analytics(nameof(Flurry_endTimedEventWithParameter), name, key, value); }
+    public static void Flurry_setGender(string gender) { Analytics(nameof(Flurry_setGender), gender); }
+    public static void Flurry_logError(string errorId, int errorCode, string message) { Analytics(nameof(Flurry_logError), errorId, errorCode, message); }
+
+    // BILLING ---------------------------------------------------------
+    public static void Store_initialize(string[] identifiers, bool[] types)
+    {
+        Current.products = identifiers;
+        EngineHost.Print("store: " + identifiers.Length + " products offered");
+    }
+
+    // The store is never reached, so no price is known.
+    public static string Store_getProductPrice(string identifier)
+    {
+        return string.Empty;
+    }
+
+    public static void Store_purchaseProduct(string identifier)
+    {
+        bool known = System.Array.IndexOf(Current.products, identifier) >= 0;
+        EngineHost.Print("store: purchase " + identifier + (known ? " not paid" : " unknown product"));
+        Answer(STORE_MANAGER, "ProductPurchased", "error " + identifier);
+    }
+
+    // The restore ends without error and finds no purchase, so no product is reported.
+    public static void Store_restorePurchases()
+    {
+        EngineHost.Print("store: restore found no purchase");
+        Answer(STORE_MANAGER, "PurchasesRestored", "ok");
+    }
+}
