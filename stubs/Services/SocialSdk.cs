@@ -163,7 +163,7 @@ public static class FB
         {
             Texture2D picture = new Texture2D(QueryGet(a_query, "width", 50), QueryGet(a_query, "height", 50));
             picture.name = "picture " + id;
-            Answer(a_callback, string.Empty, null, picture);
+            Answer(a_callback, null, null, picture);
         }
         else if (request == "GET permissions" && mine)
         {

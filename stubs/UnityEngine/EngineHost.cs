@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static readonly List<Behaviour> s_behaviours = new List<Behaviour>();
         static readonly List<Object> s_destroysPending = new List<Object>();
         static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
-        static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> s_methods = new Dictionary<(Type, string, Type), MethodInfo>();
         static string s_levelPending;
         static string s_resourcesRoot;
 
@@ -166,10 +166,10 @@ namespace UnityEngine
 
         internal static bool Send(Component target, string message, params object[] args)
         {
-            MethodInfo method = MethodFind(target.GetType(), message, args.Length);
+            MethodInfo method = MethodFind(target.GetType(), message, args.Length == 1 ? (args[0] == null ? typeof(object) : args[0].GetType()) : null);
             if (method == null && args.Length == 1)
             {
-                method = MethodFind(target.GetType(), message, 0);
+                method = MethodFind(target.GetType(), message, null);
                 args = Array.Empty<object>();
             }
             if (method == null)
@@ -224,9 +224,10 @@ namespace UnityEngine
             }
         }
 
-        static MethodInfo MethodFind(Type type, string name, int parameterCount)
+        // argument: the type of the one argument, or null for none
+        static MethodInfo MethodFind(Type type, string name, Type argument)
         {
-            var key = (type, name, parameterCount);
+            var key = (type, name, argument);
             if (s_methods.TryGetValue(key, out MethodInfo found))
             {
                 return found;
@@ -235,10 +236,19 @@ namespace UnityEngine
             for (Type level = type; found == null && level != typeof(Component); level = level.BaseType)
             {
                 found = Array.Find(level.GetMethods(flags),
-                    method => method.Name == name && method.GetParameters().Length == parameterCount && !method.IsGenericMethodDefinition);
+                    method => method.Name == name && !method.IsGenericMethodDefinition && ParametersFit(method.GetParameters(), argument));
             }
             s_methods[key] = found;
             return found;
+        }
+
+        static bool ParametersFit(ParameterInfo[] parameters, Type argument)
+        {
+            if (argument == null)
+            {
+                return parameters.Length == 0;
+            }
+            return parameters.Length == 1 && (argument == typeof(object) ? !parameters[0].ParameterType.IsValueType : parameters[0].ParameterType.IsAssignableFrom(argument));
         }
 
         static string ResourcesFind(string start)
