@@ -1031,7 +1031,7 @@ public int CellsSelectedScoreCount(int a_multiplier) {
 		for (int row = 0; row < ROW_COUNT; ++row) {
 			CBlock block = m_cells[col][row];
 			if (null != block && block.SelectedIs()) {
-				score += SCORES[block.TypeGet()] * a_multiplier;
+				score += SCORES[block.ColorGet()] * a_multiplier;
 				if (TYPE_NONE != block.TypeGet()) {
 					score += SCORES_SPECIAL[block.TypeGet()];
 					block.SpecialExplosionScoreDisable();
@@ -1931,7 +1931,7 @@ public int CellsComboScoreCount(int a_multiplier) {
 		for (int row = 0; row < ROW_COUNT; ++row) {
 			CBlock block = m_cells[col][row];
 			if (null != block && block.ComboSearchedIs()) {
-				score += SCORES[block.TypeGet()] * a_multiplier;
+				score += SCORES[block.ColorGet()] * a_multiplier;
 				if (TYPE_NONE != block.TypeGet()) {
 					score += SCORES_SPECIAL[block.TypeGet()];
 					block.SpecialExplosionScoreDisable();

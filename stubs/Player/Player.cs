@@ -28,6 +28,7 @@ public class Player
     public Player(TextWriter a_output, string a_dataPath, int a_width, int a_height, int a_seed)
     {
         m_output = a_output;
+        StaticsReset();
         Directory.CreateDirectory(a_dataPath);
         EngineHost.Output = a_output;
         EngineHost.Reset(a_dataPath, a_width, a_height, a_seed);
@@ -38,6 +39,46 @@ public class Player
         EngineHost.SceneRegister("Game", GameBuild);
         EngineHost.SceneLoad(SCENE_START);
         EngineHost.Frame();
+    }
+
+    // A launch is a new process: the game scripts' static fields start again as their initialisers
+    // left them (taken at the first launch; the game's own objects and arrays made anew).
+    private static List<KeyValuePair<FieldInfo, object>> s_statics;
+
+    private static void StaticsReset()
+    {
+        Assembly game = typeof(CApplication).Assembly;
+        if (s_statics == null)
+        {
+            s_statics = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (Type type in game.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        s_statics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+                    }
+                }
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> pair in s_statics)
+        {
+            object value = pair.Value;
+            if (value is Array)
+            {
+                value = ((Array)value).Clone();
+            }
+            else if (value != null && value.GetType().Assembly == game && !(value is UnityEngine.Object))
+            {
+                value = Activator.CreateInstance(value.GetType(), true);
+            }
+            pair.Key.SetValue(null, value);
+        }
     }
 
     public bool QuitIs()
@@ -232,7 +273,7 @@ public class Player
         }
         TextMesh text = item.GetComponent<TextMesh>();
         Color textColor = text != null ? text.renderer.material.color : new Color(0f, 0f, 0f, 0f);
-        if (text != null && !string.IsNullOrEmpty(text.text) && textColor.a > 0f)
+        if (text != null && text.renderer.enabled && !string.IsNullOrEmpty(text.text) && textColor.a > 0f)
         {
             a_lines.Add("text " + item.name + " \"" + text.text.Replace("\n", "\\n") + "\" " + ColorName(textColor) + " " + PositionName(a_transform.position));
         }
