@@ -8,7 +8,7 @@ public class FacebookTests
     [Fact]
     public void SignInFromTheLoginPopupShowsTheUserAndPostsAHigherHighscore()
     {
-        using (Session session = ServiceTests.Fresh())
+        using (Session session = new Session())
         {
             session.Run("wait 9");
             CApplication.TutorialComplete();
@@ -59,7 +59,7 @@ public class FacebookTests
     [Fact]
     public void InviteShareAndLogout()
     {
-        using (Session session = ServiceTests.Fresh())
+        using (Session session = new Session())
         {
             session.Run("wait 9");
             CApplication.TutorialComplete();

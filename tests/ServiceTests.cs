@@ -2,19 +2,11 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class ServiceTests
 {
-    // A new app on a fresh data folder: the settings store is static, so a former session's is emptied first.
-    internal static Session Fresh()
-    {
-        ((CDictionary)typeof(CStorage).GetField("s_dictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        return new Session();
-    }
-
     // Taps as the player does, but looks at the screen before the answer's frame: what shows meanwhile.
     internal static bool TapShows(Session a_session, string a_path, string a_text)
     {
@@ -26,7 +18,7 @@ public class ServiceTests
 
     internal static Session PlayMenuOpen(int a_highscore = 0)
     {
-        Session session = Fresh();
+        Session session = new Session();
         session.Run("wait 9");
         CApplication.TutorialComplete();
         CApplication.HighscoreUpdate(a_highscore);
@@ -68,7 +60,7 @@ public class ServiceTests
     [Fact]
     public void InterstitialLoadedAtTheSplashShowsBeforeAGame()
     {
-        using (Session session = Fresh())
+        using (Session session = new Session())
         {
             string output = session.Run("wait 9");
             Assert.Contains("ad: interstitial requested\nad: interstitial loaded", output.Replace("\r", string.Empty));
@@ -87,7 +79,7 @@ public class ServiceTests
     [Fact]
     public void AnalyticsSessionAndEvents()
     {
-        using (Session session = Fresh())
+        using (Session session = new Session())
         {
             Assert.Contains("analytics: Flurry_startSession API_KEY_ANDROID 1.0.6", session.Output());
             Assert.Contains("analytics: Flurry_logEvent Menu_Splash", session.Output());
@@ -128,7 +120,7 @@ public class ServiceTests
         Session session;
         try
         {
-            session = Fresh();
+            session = new Session();
         }
         finally
         {
@@ -146,7 +138,7 @@ public class ServiceTests
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
-            session = Fresh();
+            session = new Session();
         }
         finally
         {
@@ -162,7 +154,7 @@ public class ServiceTests
     [Fact]
     public void AdProviderSwitchesOnLoadFailuresAndBackAfterAShowing()
     {
-        using (Session session = Fresh())
+        using (Session session = new Session())
         {
             session.Run("wait 9");
             CAdManager ads = CAdManager.Get();
@@ -218,7 +210,7 @@ public class ServiceTests
     [Fact]
     public void AnalyticsCallsReachThePlugIn()
     {
-        using (Session session = Fresh())
+        using (Session session = new Session())
         {
             string output = Printed(session, () =>
             {
@@ -240,7 +232,7 @@ public class ServiceTests
     [Fact]
     public void MusicFadesAndFollowsTheLevels()
     {
-        using (Session session = Fresh())
+        using (Session session = new Session())
         {
             // The menu music fades in over a second.
             session.Run("wait 0.5");
