@@ -112,21 +112,25 @@ public class ServiceTests
         }
     }
 
-    [Fact]
-    public void LanguageDetectedOnTheFirstStartThenKept()
+    // A first start on a system whose language is the culture's.
+    private static Session SessionInCulture(string a_culture)
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
-        Session session;
+        CultureInfo.CurrentCulture = new CultureInfo(a_culture);
         try
         {
-            session = new Session();
+            return new Session();
         }
         finally
         {
             CultureInfo.CurrentCulture = culture;
         }
-        using (session)
+    }
+
+    [Fact]
+    public void LanguageDetectedOnTheFirstStartThenKept()
+    {
+        using (Session session = SessionInCulture("fr-FR"))
         {
             session.Run("wait 9");
             Assert.Contains("ui Main/Top/Buttons/Play/Label \"Jouer\"", session.Screen());
@@ -135,16 +139,7 @@ public class ServiceTests
             Assert.Contains("ui Main/Top/Buttons/Play/Label \"Jouer\"", session.Screen());
         }
 
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            session = new Session();
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
-        using (session)
+        using (Session session = SessionInCulture("de-DE"))
         {
             session.Run("wait 9");
             Assert.Contains("ui Main/Top/Buttons/Play/Label \"Play\"", session.Screen());

@@ -30,9 +30,8 @@ namespace ChartboostSDK
 
     public static class Chartboost
     {
-        private sealed class State
+        private sealed class State : SessionState
         {
-            public int session;
             public bool autoCache = true;
             public readonly HashSet<CBLocation> cached = new HashSet<CBLocation>();
             public readonly HashSet<CBLocation> caching = new HashSet<CBLocation>();
@@ -44,15 +43,7 @@ namespace ChartboostSDK
 
         private static State Current
         {
-            get
-            {
-                int session = NextFrame.Session;
-                if (s_state == null || s_state.session != session)
-                {
-                    s_state = new State { session = session };
-                }
-                return s_state;
-            }
+            get { return NextFrame.StateGet(ref s_state); }
         }
 
         public static event Action<CBLocation> didCacheInterstitial { add { Current.didCache += value; } remove { Current.didCache -= value; } }

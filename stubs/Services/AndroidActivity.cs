@@ -8,9 +8,8 @@ public static class AndroidActivity
     private const string AD_MANAGER = "CAdManager";
     private const string STORE_MANAGER = "CStoreManager";
 
-    private sealed class State
+    private sealed class State : SessionState
     {
-        public int session;
         public bool adLoading;
         public bool adLoaded;
         public string[] products = new string[0];
@@ -20,15 +19,7 @@ public static class AndroidActivity
 
     private static State Current
     {
-        get
-        {
-            int session = NextFrame.Session;
-            if (s_state == null || s_state.session != session)
-            {
-                s_state = new State { session = session };
-            }
-            return s_state;
-        }
+        get { return NextFrame.StateGet(ref s_state); }
     }
 
     private static void Answer(string a_object, string a_method, string a_value)

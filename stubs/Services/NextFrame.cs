@@ -37,6 +37,17 @@ internal sealed class NextFrame : MonoBehaviour
         }
     }
 
+    // A service's state for the current session: made anew when a new session begins.
+    public static T StateGet<T>(ref T a_state) where T : SessionState, new()
+    {
+        int session = Session;
+        if (a_state == null || a_state.session != session)
+        {
+            a_state = new T { session = session };
+        }
+        return a_state;
+    }
+
     public static void Post(Action a_action)
     {
         _ = Session;
@@ -52,4 +63,9 @@ internal sealed class NextFrame : MonoBehaviour
             s_answers.Dequeue().action();
         }
     }
+}
+
+internal class SessionState
+{
+    public int session;
 }

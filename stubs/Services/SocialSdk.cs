@@ -38,9 +38,8 @@ public static class FB
 {
     private const string ERROR_SIGNED_OUT = "401 Unauthorized: not signed in";
 
-    private sealed class State
+    private sealed class State : SessionState
     {
-        public int session;
         public bool initialized;
         public string userId;
         public string[] granted = new string[0];
@@ -57,15 +56,7 @@ public static class FB
 
     private static State Current
     {
-        get
-        {
-            int session = NextFrame.Session;
-            if (s_state == null || s_state.session != session)
-            {
-                s_state = new State { session = session };
-            }
-            return s_state;
-        }
+        get { return NextFrame.StateGet(ref s_state); }
     }
 
     public static string AppId { get { return Current.Graph.appId; } }
