@@ -7,6 +7,9 @@ using Xunit;
 
 public class ServiceTests
 {
+    // The no-ads product's identifier, as the game names it to the store.
+    private static readonly string ProductAds = ((string[])typeof(CStoreManager).GetField("PRODUCT_IDENTIFIERS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))[0];
+
     // Taps as the player does, but looks at the screen before the answer's frame: what shows meanwhile.
     internal static bool TapShows(Session a_session, string a_path, string a_text)
     {
@@ -46,7 +49,7 @@ public class ServiceTests
         using (Session session = PlayMenuOpen())
         {
             Assert.True(TapShows(session, "Play/Ads/Enabled", "ui Wait"));
-            Assert.Contains("store: purchase com.calvivan.kindlycolors.ads not paid", session.Output());
+            Assert.Contains("store: purchase " + ProductAds + " not paid", session.Output());
             session.Run("wait 0.5");
             Assert.False(session.Shows("ui Wait"));
             Assert.Contains("ui Error/Background/Error/Title \"Purchase failed\"", session.Screen());
@@ -184,7 +187,7 @@ public class ServiceTests
             CStoreManager store = CStoreManager.Get();
             GameObject plugIn = GameObject.Find("CStoreManager");
             List<string> seen = new List<string>();
-            string[] answers = { "canceled com.calvivan.kindlycolors.ads", "ok", "ok com.calvivan.kindlycolors.unknown", "ok com.calvivan.kindlycolors.ads" };
+            string[] answers = { "canceled " + ProductAds, "ok", "ok " + ProductAds + "_unknown", "ok " + ProductAds };
             foreach (string answer in answers)
             {
                 store.ProductPurchase(CStoreManager.EProduct.ADS, a_result => seen.Add(a_result + " " + CApplication.AdsEnabledCheck()));
