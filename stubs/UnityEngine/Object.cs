@@ -187,7 +187,7 @@ namespace UnityEngine
                 bool all = s_standIns.Contains(level.Assembly.GetName().Name);
                 foreach (FieldInfo field in level.GetFields(flags))
                 {
-                    if ((all || field.IsPublic) && !field.IsNotSerialized)
+                    if ((all || field.IsPublic) && !field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         field.SetValue(target, Copy(field.GetValue(source)));
                     }
