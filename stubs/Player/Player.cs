@@ -235,10 +235,7 @@ public class Player
 
     public void Quit()
     {
-        if (!EngineHost.QuitRequested)
-        {
-            EngineHost.ApplicationQuit();
-        }
+        Application.Quit();
     }
 
     public List<string> Screen(string a_filter)

@@ -183,15 +183,7 @@ namespace UnityEngine
                     if (component is MonoBehaviour target
                         && target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null) != null)
                     {
-                        ConstructorInfo constructor = type.GetConstructor(new[] { typeof(MonoBehaviour), typeof(string) });
-                        if (constructor != null)
-                        {
-                            return constructor.Invoke(new object[] { target, method });
-                        }
-                        object created = Activator.CreateInstance(type, true);
-                        Set(MemberFind(type, "target"), created, target);
-                        Set(MemberFind(type, "methodName"), created, method);
-                        return created;
+                        return Activator.CreateInstance(type, target, method);
                     }
                 }
             }
