@@ -81,7 +81,7 @@ public class CModeMove : AMode
             return LEVELS_OBJECTIVES[a_level];
         }
 
-        return LEVELS_OBJECTIVES[LEVELS_OBJECTIVES.Length - 1] + 10000;
+        return LEVELS_OBJECTIVES[LEVELS_OBJECTIVES.Length - 1] + 10000 * (a_level - LEVELS_OBJECTIVES.Length + 1);
     }
 
     public static int ScoreLevelGet(int a_score)

@@ -339,12 +339,12 @@ public class GameTests
         }
     }
 
-    // Each level's objective (the last 10000 above the table's end), and the level a score stands at.
+    // Each level's objective (past the table's end, 10000 more a level), and the level a score stands at.
     [Fact]
     public void LevelObjectivesAndLevelOfScore()
     {
         CModeMove mode = new CModeMove();
-        Assert.Equal(new[] { 0, 400, 1400, 20000, 30000 }, new[] { -1, 0, 1, 12, 13 }.Select(level => mode.ScoreObjectiveGet(level)));
+        Assert.Equal(new[] { 0, 400, 1400, 20000, 30000, 40000, 50000 }, new[] { -1, 0, 1, 12, 13, 14, 15 }.Select(level => mode.ScoreObjectiveGet(level)));
         Assert.Equal(new[] { 0, 0, 1, 1, 12, 13, 13 }, new[] { 0, 399, 400, 1399, 19999, 20000, 99999 }.Select(CModeMove.ScoreLevelGet));
     }
 
