@@ -19,7 +19,7 @@ public class FacebookTests
             }
             session.Run("tap Main/Top/Buttons/Play", "wait 0.5");
             Assert.True(ServiceTests.TapShows(session, "Info/Background/Login/Yes", "ui Wait"));
-            string output = session.Run("wait 1");
+            string output = session.Run("wait 2");
             Assert.False(session.Shows("ui Info") || session.Shows("ui Wait"));
             Assert.Contains("ui Play/Highscore/Level/User/Name \"Robin\"", session.Screen());
             Assert.True(session.Shows("Play/Highscore/Level/User/Photo/Yes"));
@@ -34,9 +34,16 @@ public class FacebookTests
         using (Session session = ServiceTests.PlayMenuOpen(0))
         {
             Assert.True(session.Shows("Play/Leaderboard/Offline/Connect/Button"));
-            session.Run("tap Play/Leaderboard/Offline/Connect/Button");
+
+            // Signed in, then offline: the request fails and the player is alone.
+            session.Run("tap Play/Leaderboard/Offline/Connect/Button", "offline", "wait 0.7");
             Assert.True(session.Shows("Play/Leaderboard/Loading"));
-            session.Run("wait 1");
+            session.Run("wait 0.5");
+            Assert.False(session.Shows("Play/Leaderboard/Loading"));
+            Assert.True(session.Shows("Play/Leaderboard/Alone"));
+
+            // Online again, the play menu asks again.
+            session.Run("online", "tap Play/Top/Home", "tap Main/Top/Buttons/Play", "wait 1.5");
             string[] names = { "Sasha", "Alex", "Robin", "Jamie" };
             string[] scores = { "5400", "3120", "1850", "960" };
             for (int i = 0; i < names.Length; i++)
@@ -64,14 +71,14 @@ public class FacebookTests
             session.Run("wait 9");
             CApplication.TutorialComplete();
             Assert.True(ServiceTests.TapShows(session, "Main/Top/Buttons/Facebook/Connect", "ui Wait"));
-            session.Run("wait 0.5");
+            session.Run("wait 2");
             Assert.Contains("ui Main/Top/Buttons/Facebook/Info/Name \"Robin\"", session.Screen());
             Assert.True(session.Shows("Main/Top/Buttons/Facebook/Info/Photo/Yes"));
 
             session.Run("tap Main/Top/Buttons/Play", "wait 1");
-            Assert.Contains("facebook: app request \"Join me!\"", session.Run("tap Play/Leaderboard/Friends/View/Invite/Button", "wait 0.1"));
+            Assert.Contains("facebook: app request \"Join me!\"", session.Run("tap Play/Leaderboard/Friends/View/Invite/Button", "wait 1"));
             Assert.Contains("facebook: feed post link=\"http://www.game-share.example\" name=\"1850 points (level 3)\"",
-                session.Run("tap Play/Highscore/Buttons/Share", "wait 0.1"));
+                session.Run("tap Play/Highscore/Buttons/Share", "wait 1"));
 
             session.Run("tap Play/Top/Home", "drag Main/Scroll/View 480", "wait 1", "tap Main/Scroll/View/Settings/Icon", "wait 1");
             Assert.Contains("facebook: signed out", session.Run("tap Default/Background/Settings/Buttons/Logout"));
@@ -96,7 +103,7 @@ public class FacebookTests
             using (Session session = ServiceTests.PlayMenuOpen(300))
             {
                 // A lower local highscore takes the server's, and is never posted.
-                string output = session.Run("tap Play/Leaderboard/Offline/Connect/Button", "wait 1");
+                string output = session.Run("tap Play/Leaderboard/Offline/Connect/Button", "wait 2");
                 Assert.DoesNotContain("score posted 300", output);
                 Assert.Equal(800, CApplication.HighscoreGet());
                 Assert.Contains("ui Play/Highscore/Level/Score \"800\"", session.Screen());
@@ -114,17 +121,12 @@ public class FacebookTests
                 bool? received = null;
                 facebook.LeaderboardRequest(a_succeed => received = a_succeed);
                 facebook.Logout();
-                Assert.Contains("analytics: Flurry_logError Leaderboard 401 401 Unauthorized: not signed in", session.Run("wait 0.1"));
+                Assert.Contains("analytics: Flurry_logError Leaderboard 401 401 Unauthorized: not signed in", session.Run("wait 1"));
                 Assert.False(received);
 
-                // No code in the message: 0; a failed sign-in shows the error popup.
-                File.WriteAllText(file, "{\"app_id\":\"9\",\"friends\":[]}");
-                session.Restart();
-                session.Run("wait 9");
-                output = session.Run("tap Main/Top/Buttons/Facebook/Connect", "wait 1");
-                Assert.Contains("analytics: Flurry_logError Login 0 Login failed: no user in " + file, output);
-                Assert.Contains("ui Error/Background/Error/Title \"Connection failed\"", session.Screen());
-                Assert.True(session.Shows("Main/Top/Buttons/Facebook/Connect"));
+                // No code in the message: 0.
+                output = session.Run("offline", "tap Play/Top/Home", "tap Main/Top/Buttons/Facebook/Connect", "wait 1");
+                Assert.Contains("analytics: Flurry_logError Login 0 Login failed: Network unreachable: the phone is offline", output);
             }
         }
         finally

@@ -39,7 +39,7 @@ public class GameTests
         CGameStorage.Save();
         CApplication.Save();
         session.Restart();
-        session.Run("wait 3");
+        session.Run("wait 4");
         Assert.Contains("Ingame_Restored", session.Output());
         return session;
     }

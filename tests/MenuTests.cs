@@ -36,7 +36,7 @@ public class MenuTests
     {
         using (Session session = Open(false))
         {
-            Assert.Contains("ad: interstitial requested", session.Run("wait 1.9"));
+            Assert.Contains("ad: interstitial requested", session.Run("wait 2.4"));
             Assert.True(session.Shows("ui Splash/Logo"));
             Assert.Contains("Menu_Main", session.Run("wait 0.2"));
             Assert.False(session.Shows("ui Splash"));

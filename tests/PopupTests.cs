@@ -1,6 +1,5 @@
 // Jobs 13-18: the settings, like, help, credits, error and invitation popups, and the rules behind them.
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -78,20 +77,18 @@ public class PopupTests
         using (Session session = Open())
         {
             SettingsOpen(session);
-            string output = session.Run("tap " + SETTINGS + "Buttons/Restore");
-            Assert.Contains("Menu_Wait", output);
+            Assert.Contains("Menu_Wait", session.Run("tap " + SETTINGS + "Buttons/Restore", "wait 0.1"));
+            Assert.True(session.Shows("ui Wait"));
+            session.Run("wait 1");
             Assert.False(session.Shows("ui Wait"));
             Assert.False(session.Shows("ui Error"));
             Assert.True(session.Shows("ui " + SETTINGS + "Buttons/Restore"));
 
-            // The plug-in answers an error before the stand-in's own answer.
-            UICamera.Tap(session.Player.UiFind(SETTINGS + "Buttons/Restore").gameObject);
-            Assert.True(session.Shows("ui Wait"));
-            GameObject.Find("CStoreManager").SendMessage("PurchasesRestored", "error");
-            session.Run("wait 0.1");
+            // Offline, the restore answers an error.
+            session.Run("offline", "tap " + SETTINGS + "Buttons/Restore", "wait 1");
             Assert.False(session.Shows("ui Wait"));
             Assert.True(session.Shows("ui Error/Background/Error/Title \"Restore failed\""));
-            session.Run("tap Error/Background/Error/Button", "back", CONNECT, "wait 0.5");
+            session.Run("online", "tap Error/Background/Error/Button", "back", CONNECT, "wait 1");
 
             SettingsOpen(session);
             Assert.True(session.Shows("ui " + SETTINGS + "Buttons/Logout/Label \"Log out\""));
@@ -114,8 +111,8 @@ public class PopupTests
             session.Run("tap Default/Background/Button Close");
             Assert.False(session.Shows("ui Default"));
 
-            session.Run(CONNECT, "wait 0.5", "tap " + SCROLL + "/Like/Icon");
-            Assert.Contains("facebook: feed post", session.Run("tap " + LIKE + "Share/Background/Facebook", "wait 0.1"));
+            session.Run(CONNECT, "wait 1", "tap " + SCROLL + "/Like/Icon");
+            Assert.Contains("facebook: feed post", session.Run("tap " + LIKE + "Share/Background/Facebook", "wait 1"));
         }
     }
 
@@ -163,25 +160,19 @@ public class PopupTests
     [Fact]
     public void ErrorFollowsAFailedLoginAndOkCloses()
     {
-        string nobody = Path.Combine(Path.GetTempPath(), "nobody-" + System.Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(nobody, "{ \"app_id\": \"1\", \"friends\": [] }");
-        SocialStandIn.DataPath = nobody;
-        try
+        using (Session session = Open())
         {
-            using (Session session = Open())
-            {
-                session.Run(CONNECT, "wait 0.1");
-                Assert.True(session.Shows("ui Error/Background/Error/Title \"Connection failed\""));
-                Assert.False(session.Shows("ui Wait"));
-                session.Run("tap Error/Background/Error/Button");
-                Assert.False(session.Shows("ui Error"));
-                Assert.True(session.Shows("ui Main/Top/Buttons/Facebook/Connect"));
-            }
-        }
-        finally
-        {
-            SocialStandIn.DataPath = null;
-            File.Delete(nobody);
+            session.Run("offline", CONNECT, "wait 0.1");
+            Assert.True(session.Shows("ui Wait"));
+            session.Run("wait 1");
+            Assert.True(session.Shows("ui Error/Background/Error/Title \"Connection failed\""));
+            Assert.False(session.Shows("ui Wait"));
+            session.Run("tap Error/Background/Error/Button");
+            Assert.False(session.Shows("ui Error"));
+            Assert.True(session.Shows("ui Main/Top/Buttons/Facebook/Connect"));
+
+            // Back online, the next sign-in succeeds.
+            Assert.Contains("facebook: signed in", session.Run("online", CONNECT, "wait 1"));
         }
     }
 
@@ -191,7 +182,7 @@ public class PopupTests
         using (Session session = Open())
         {
             CApplication.TutorialComplete();
-            session.Run("tap Main/Top/Buttons/Play", "tap Play/Ads/Enabled", "wait 0.1");
+            session.Run("tap Main/Top/Buttons/Play", "tap Play/Ads/Enabled", "wait 1");
             Assert.True(session.Shows("ui Error/Background/Error/Title \"Purchase failed\""));
             Assert.True(CApplication.AdsEnabledCheck());
             session.Run("back");
@@ -232,7 +223,7 @@ public class PopupTests
                 CApplication.LoginCounterIncrease();
             }
             session.Run("tap Main/Top/Buttons/Play", "wait 0.5");
-            Assert.Contains("facebook: signed in", session.Run("tap Info/Background/Login/Yes", "wait 0.5"));
+            Assert.Contains("facebook: signed in", session.Run("tap Info/Background/Login/Yes", "wait 1"));
             Assert.False(session.Shows("ui Info"));
             Assert.False(session.Shows("ui Wait"));
             Assert.True(CFacebookManager.Get().LoggedIs());

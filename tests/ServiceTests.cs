@@ -50,7 +50,7 @@ public class ServiceTests
         {
             Assert.True(TapShows(session, "Play/Ads/Enabled", "ui Wait"));
             Assert.Contains("store: purchase " + ProductAds + " not paid", session.Output());
-            session.Run("wait 0.5");
+            session.Run("wait 1");
             Assert.False(session.Shows("ui Wait"));
             Assert.Contains("ui Error/Background/Error/Title \"Purchase failed\"", session.Screen());
             session.Run("tap Error/Background/Error/Button", "wait 0.5");
@@ -71,7 +71,7 @@ public class ServiceTests
             session.Run("tap Main/Top/Buttons/Play", "tap Play/Button Play", "wait 0.02");
             Assert.True(session.Shows("ui Wait"));
             Assert.Contains("ad: interstitial shown", session.Output());
-            output = session.Run("wait 1");
+            output = session.Run("wait 2");
             Assert.Contains("analytics: Flurry_logEventWithParameter Ad_Interstitial_Mob Ad_Action Closed", output);
             Assert.Contains("audio: Level01", output);
             Assert.False(session.Shows("ui Wait"));
@@ -149,33 +149,20 @@ public class ServiceTests
         }
     }
 
+    // The interstitial provider of each game played: a load failure switches it (a second one back), a showing
+    // returns to the primary; a game whose provider has nothing loaded yet starts without an ad.
     [Fact]
     public void AdProviderSwitchesOnLoadFailuresAndBackAfterAShowing()
     {
-        using (Session session = new Session())
+        using (Session session = PlayMenuOpen())
         {
-            session.Run("wait 9");
-            CAdManager ads = CAdManager.Get();
-            List<AAd.EService> shown = new List<AAd.EService>();
-            AdDelegate record = (a_service, a_clicked) => shown.Add(a_service);
-
-            // The primary failed: the second provider loads and shows.
-            new CAdMob().InterstitialLoadingFailed();
-            Assert.False(ads.InterstitialLoad());
-            Assert.Contains("ad: sdk interstitial requested (Default)", session.Output());
-            session.Run("wait 0.1");
-            Assert.True(ads.InterstitialLoad());
-            Assert.Contains("ad: sdk interstitial shown (Default)", Printed(session, () => ads.InterstitialShow(record)));
-            session.Run("wait 0.1");
-
-            // After a showing, the primary again; two failures in a row come back to it too.
-            ads.InterstitialShow(record);
-            session.Run("wait 0.1");
-            new CAdMob().InterstitialLoadingFailed();
-            new CAdChartboost().InterstitialLoadingFailed();
-            ads.InterstitialShow(record);
-            session.Run("wait 0.1");
-            Assert.Equal(new[] { AAd.EService.CHARTBOOST, AAd.EService.AD_MOB, AAd.EService.AD_MOB }, shown);
+            List<string> shown = new List<string>();
+            foreach (string network in new[] { "offline", "online", null, "offline", null, "online", null })
+            {
+                string output = session.Run(network ?? string.Empty, "tap Play/Button Play", "wait 2", "back", "tap Ingame/Background/IngameQuit/Yes", "wait 1");
+                shown.Add(output.Contains("Ad_Interstitial_Mob") ? "Mob" : output.Contains("Ad_Interstitial_Chartboost") ? "Chartboost" : "-");
+            }
+            Assert.Equal(new[] { "Mob", "-", "Chartboost", "Mob", "-", "-", "Mob" }, shown);
         }
     }
 
@@ -193,10 +180,8 @@ public class ServiceTests
                 store.ProductPurchase(CStoreManager.EProduct.ADS, a_result => seen.Add(a_result + " " + CApplication.AdsEnabledCheck()));
                 plugIn.SendMessage("ProductPurchased", answer);
             }
-            store.PurchasesRestore(a_result => seen.Add("restore " + a_result));
-            plugIn.SendMessage("PurchasesRestored", "error");
-            session.Run("wait 0.5");
-            Assert.Equal(new[] { "CANCELED True", "ERROR True", "OK True", "OK False", "restore ERROR" }, seen);
+            session.Run("wait 1");
+            Assert.Equal(new[] { "CANCELED True", "ERROR True", "OK True", "OK False" }, seen);
 
             // Paid: the play menu says so and no ad comes before a game.
             Assert.Contains("ui Play/Ads/Disabled/Label \"Premium\"", session.Screen());
@@ -242,7 +227,7 @@ public class ServiceTests
             CApplication.TutorialComplete();
             session.Run("tap Main/Top/Buttons/Play", "tap Play/Button Play", "wait 0.5");
             Assert.InRange(Source("CMusicManager", "Main").volume, 0.2f, 0.4f);
-            session.Run("wait 1");
+            session.Run("wait 1.5");
             Assert.Null(Source("CMusicManager", "Main"));
 
             // Three intro pieces, then the last three in a loop; each waits for the next bar of the one playing.

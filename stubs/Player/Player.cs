@@ -334,6 +334,8 @@ public class Player
             case "back": Back(); break;
             case "pause": Pause(true); break;
             case "resume": Pause(false); break;
+            case "offline": PhoneNetwork.Online = false; break;
+            case "online": PhoneNetwork.Online = true; break;
             case "screen":
                 foreach (string shown in Screen(rest))
                 {

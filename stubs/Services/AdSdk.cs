@@ -1,5 +1,6 @@
 // Stand-in for the secondary ad SDK (namespace ChartboostSDK): an interstitial asked for at a location is cached;
-// shown, it is displayed and closed, never clicked. Its answers (the did…Interstitial events) come on the next frame.
+// shown, it is displayed and closed, never clicked; asked for offline, it fails to load. Its answers (the
+// did…Interstitial events) come across the PhoneNetwork.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,9 +24,10 @@ namespace ChartboostSDK
         }
     }
 
-    // The reason of a failed load; this stand-in always fills, so none is ever given.
+    // The reason of a failed load; this stand-in fails only offline.
     public enum CBImpressionError
     {
+        InternetUnavailable
     }
 
     public static class Chartboost
@@ -43,7 +45,7 @@ namespace ChartboostSDK
 
         private static State Current
         {
-            get { return NextFrame.StateGet(ref s_state); }
+            get { return PhoneNetwork.StateGet(ref s_state); }
         }
 
         public static event Action<CBLocation> didCacheInterstitial { add { Current.didCache += value; } remove { Current.didCache -= value; } }
@@ -70,7 +72,7 @@ namespace ChartboostSDK
                 return;
             }
             EngineHost.Print("ad: sdk interstitial requested (" + location + ")");
-            NextFrame.Post(() =>
+            PhoneNetwork.Post(() =>
             {
                 state.caching.Remove(location);
                 state.cached.Add(location);
@@ -78,6 +80,14 @@ namespace ChartboostSDK
                 if (state.didCache != null)
                 {
                     state.didCache(location);
+                }
+            }, () =>
+            {
+                state.caching.Remove(location);
+                EngineHost.Print("ad: sdk interstitial failed to load (" + location + ")");
+                if (state.didFailToLoad != null)
+                {
+                    state.didFailToLoad(location, CBImpressionError.InternetUnavailable);
                 }
             });
         }
@@ -88,7 +98,7 @@ namespace ChartboostSDK
             State state = Current;
             state.cached.Remove(location);
             EngineHost.Print("ad: sdk interstitial shown (" + location + ")");
-            NextFrame.Post(() =>
+            PhoneNetwork.Post(() =>
             {
                 if (state.didDisplay != null)
                 {

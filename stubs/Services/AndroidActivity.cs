@@ -1,6 +1,7 @@
 // Stand-in for the game's Android activity plug-in (the Java class CAndroid names), reached through AndroidJavaClass:
-// the primary interstitial ads (an asked one loads, a shown one closes, not clicked), the analytics calls (printed)
-// and the billing, which always answers unpaid. Answers reach the game's objects by SendMessage on the next frame.
+// the primary interstitial ads (an asked one loads, or fails offline; a shown one closes, not clicked), the analytics
+// calls (printed at once) and the billing, which always answers unpaid (a restore fails offline). Answers reach the
+// game's objects by SendMessage across the PhoneNetwork.
 using UnityEngine;
 
 public static class AndroidActivity
@@ -19,19 +20,21 @@ public static class AndroidActivity
 
     private static State Current
     {
-        get { return NextFrame.StateGet(ref s_state); }
+        get { return PhoneNetwork.StateGet(ref s_state); }
+    }
+
+    private static void Send(string a_object, string a_method, string a_value)
+    {
+        GameObject target = GameObject.Find(a_object);
+        if (target != null)
+        {
+            target.SendMessage(a_method, a_value);
+        }
     }
 
     private static void Answer(string a_object, string a_method, string a_value)
     {
-        NextFrame.Post(() =>
-        {
-            GameObject target = GameObject.Find(a_object);
-            if (target != null)
-            {
-                target.SendMessage(a_method, a_value);
-            }
-        });
+        PhoneNetwork.Post(() => Send(a_object, a_method, a_value));
     }
 
     // ADS -------------------------------------------------------------
@@ -44,11 +47,16 @@ public static class AndroidActivity
         }
         state.adLoading = true;
         EngineHost.Print("ad: interstitial requested");
-        NextFrame.Post(() =>
+        PhoneNetwork.Post(() =>
         {
             state.adLoading = false;
             state.adLoaded = true;
             EngineHost.Print("ad: interstitial loaded");
+        }, () =>
+        {
+            state.adLoading = false;
+            EngineHost.Print("ad: interstitial failed to load");
+            Send(AD_MANAGER, "InterstitialLoadingFailed", null);
         });
     }
 
@@ -70,7 +78,7 @@ public static class AndroidActivity
         if (state.adLoaded)
         {
             state.adLoaded = false;
-            NextFrame.Post(() => EngineHost.Print("ad: interstitial closed, not clicked"));
+            PhoneNetwork.Post(() => EngineHost.Print("ad: interstitial closed, not clicked"));
         }
         Answer(AD_MANAGER, "InterstitialShown", "False");
     }
@@ -118,10 +126,11 @@ public static class AndroidActivity
         Answer(STORE_MANAGER, "ProductPurchased", "error " + identifier);
     }
 
-    // The restore ends without error and finds no purchase, so no product is reported.
+    // Online, the restore ends without error and finds no purchase, so no product is reported.
     public static void Store_restorePurchases()
     {
-        EngineHost.Print("store: restore found no purchase");
-        Answer(STORE_MANAGER, "PurchasesRestored", "ok");
+        bool online = PhoneNetwork.Online;
+        EngineHost.Print(online ? "store: restore found no purchase" : "store: restore failed, offline");
+        Answer(STORE_MANAGER, "PurchasesRestored", online ? "ok" : "error");
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the social network's SDK (FB, FBResult, Facebook.HttpMethod, Facebook.FacebookDelegate): sign-in,
-// Graph requests, app requests and feed posts answered locally from SocialGraph. Every callback comes on the next
-// frame, as the SDK answers asynchronously on a phone; app requests and feed posts are printed.
+// Graph requests, app requests and feed posts answered locally from SocialGraph. Every callback comes across the
+// PhoneNetwork, as the SDK answers asynchronously on a phone; a request made offline fails (initialising doesn't).
+// App requests and feed posts are printed.
 using System;
 using System.Collections.Generic;
 using Facebook;
@@ -37,6 +38,7 @@ public sealed class FBResult
 public static class FB
 {
     private const string ERROR_SIGNED_OUT = "401 Unauthorized: not signed in";
+    private const string ERROR_OFFLINE = "Network unreachable: the phone is offline";
 
     private sealed class State : SessionState
     {
@@ -56,7 +58,7 @@ public static class FB
 
     private static State Current
     {
-        get { return NextFrame.StateGet(ref s_state); }
+        get { return PhoneNetwork.StateGet(ref s_state); }
     }
 
     public static string AppId { get { return Current.Graph.appId; } }
@@ -75,7 +77,7 @@ public static class FB
     public static void Init(Action onInitComplete, Action<bool> onHideUnity)
     {
         State state = Current;
-        NextFrame.Post(() =>
+        PhoneNetwork.Post(() =>
         {
             state.initialized = true;
             if (onInitComplete != null)
@@ -89,7 +91,7 @@ public static class FB
     public static void Login(string scope, FacebookDelegate callback)
     {
         State state = Current;
-        NextFrame.Post(() =>
+        PhoneNetwork.Post(() =>
         {
             JObject me = state.Graph.me;
             if (!state.initialized || me == null)
@@ -101,7 +103,7 @@ public static class FB
             state.granted = (scope ?? string.Empty).Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             EngineHost.Print("facebook: signed in " + me["name"]);
             Answer(callback, new JObject(new JProperty("is_logged_in", true), new JProperty("user_id", state.userId)));
-        });
+        }, () => Answer(callback, null, "Login failed: " + ERROR_OFFLINE));
     }
 
     public static void Logout()
@@ -118,7 +120,7 @@ public static class FB
     public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null)
     {
         State state = Current;
-        NextFrame.Post(() => Respond(state, query, method, formData, callback));
+        PhoneNetwork.Post(() => Respond(state, query, method, formData, callback), () => Answer(callback, null, ERROR_OFFLINE));
     }
 
     // Answers /me, /me/permissions, /{id}/picture, GET, POST and DELETE /me/scores, GET /{app id}/scores.
@@ -211,7 +213,7 @@ public static class FB
     public static void AppRequest(string message, string[] to, string[] filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate callback)
     {
         State state = Current;
-        NextFrame.Post(() =>
+        PhoneNetwork.Post(() =>
         {
             if (state.userId == null)
             {
@@ -231,14 +233,14 @@ public static class FB
             }
             EngineHost.Print("facebook: app request \"" + title + "\" \"" + message + "\" to " + (names.Count == 0 ? "nobody" : string.Join(", ", names)));
             Answer(callback, new JObject(new JProperty("request", (++state.sent).ToString()), new JProperty("to", ids)));
-        });
+        }, () => Answer(callback, null, ERROR_OFFLINE));
     }
 
     // Posted on the wall of toId (the signed-in user's when empty); the fields given are printed.
     public static void Feed(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string mediaSource, string actionName, string actionLink, string reference, Dictionary<string, string[]> properties, FacebookDelegate callback)
     {
         State state = Current;
-        NextFrame.Post(() =>
+        PhoneNetwork.Post(() =>
         {
             if (state.userId == null)
             {
@@ -264,6 +266,6 @@ public static class FB
             EngineHost.Print(line);
             string wall = string.IsNullOrEmpty(toId) ? state.userId : toId;
             Answer(callback, new JObject(new JProperty("id", wall + "_" + (++state.sent))));
-        });
+        }, () => Answer(callback, null, ERROR_OFFLINE));
     }
 }
