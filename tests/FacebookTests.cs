@@ -21,7 +21,7 @@ public class FacebookTests
             Assert.True(ServiceTests.TapShows(session, "Info/Background/Login/Yes", "ui Wait"));
             string output = session.Run("wait 2");
             Assert.False(session.Shows("ui Info") || session.Shows("ui Wait"));
-            Assert.Contains("ui Play/Highscore/Level/User/Name \"Robin\"", session.Screen());
+            Assert.True(session.Shows("ui Play/Highscore/Level/User/Name \"Robin\""));
             Assert.True(session.Shows("Play/Highscore/Level/User/Photo/Yes"));
             Assert.Contains("analytics: Flurry_setGender f", output);
             Assert.Contains("facebook: score posted 3000", output);
@@ -49,9 +49,9 @@ public class FacebookTests
             for (int i = 0; i < names.Length; i++)
             {
                 string item = "Play/Leaderboard/Friends/View/User" + i;
-                Assert.Contains("ui " + item + "/Rank \"" + (i + 1) + "\"", session.Screen(item));
-                Assert.Contains("ui " + item + "/Name \"" + names[i] + "\"", session.Screen(item));
-                Assert.Contains("ui " + item + "/Score \"" + scores[i] + "\"", session.Screen(item));
+                Assert.True(session.Shows("ui " + item + "/Rank \"" + (i + 1) + "\""));
+                Assert.True(session.Shows("ui " + item + "/Name \"" + names[i] + "\""));
+                Assert.True(session.Shows("ui " + item + "/Score \"" + scores[i] + "\""));
                 Assert.Equal(names[i] == "Robin", session.Player.UiFind(item + "/Name").GetComponent<UILabel>().color.Equals((Color)DColor.VIOLET_LEADERBOARD));
             }
             Assert.False(session.Shows("User4"));
@@ -72,7 +72,7 @@ public class FacebookTests
             CApplication.TutorialComplete();
             Assert.True(ServiceTests.TapShows(session, "Main/Top/Buttons/Facebook/Connect", "ui Wait"));
             session.Run("wait 2");
-            Assert.Contains("ui Main/Top/Buttons/Facebook/Info/Name \"Robin\"", session.Screen());
+            Assert.True(session.Shows("ui Main/Top/Buttons/Facebook/Info/Name \"Robin\""));
             Assert.True(session.Shows("Main/Top/Buttons/Facebook/Info/Photo/Yes"));
 
             session.Run("tap Main/Top/Buttons/Play", "wait 1");
@@ -106,13 +106,13 @@ public class FacebookTests
                 string output = session.Run("tap Play/Leaderboard/Offline/Connect/Button", "wait 2");
                 Assert.DoesNotContain("score posted 300", output);
                 Assert.Equal(800, CApplication.HighscoreGet());
-                Assert.Contains("ui Play/Highscore/Level/Score \"800\"", session.Screen());
+                Assert.True(session.Shows("ui Play/Highscore/Level/Score \"800\""));
 
                 // First names cut at the space, scores of 0 left out.
                 string[] names = { "Kim", "Mary", "Cher" };
                 for (int i = 0; i < names.Length; i++)
                 {
-                    Assert.Contains("ui Play/Leaderboard/Friends/View/User" + i + "/Name \"" + names[i] + "\"", session.Screen());
+                    Assert.True(session.Shows("ui Play/Leaderboard/Friends/View/User" + i + "/Name \"" + names[i] + "\""));
                 }
                 Assert.False(session.Shows("User3"));
 

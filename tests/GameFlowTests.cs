@@ -23,7 +23,9 @@ public class GameFlowTests
             Assert.Equal(49, blocks.Count);
             Assert.All(blocks, block => Assert.Matches("#(..)\\1\\1FF ", block));
 
-            session.Run("wait 5", "tap Ingame/Background/IngameContinue/Background/Continue", "wait 3");
+            session.Run("wait 5");
+            Assert.False(session.Shows("Ingame/Background/Button Close"));
+            session.Run("tap Ingame/Background/IngameContinue/Background/Continue", "wait 3");
             Assert.Equal("3", MovesShown(session));
             Assert.DoesNotContain(session.Screen("sprite CBlock"), block => Regex.IsMatch(block, "#(..)\\1\\1FF "));
 
@@ -38,7 +40,7 @@ public class GameFlowTests
             string score = ScoreShown(session);
             Assert.NotEqual("0", score);
             session.Run("tap Ingame/Background/IngameEnd/Quit", "wait 3");
-            Assert.Contains("ui Play/Highscore/Level/Score \"" + score + "\"", session.Screen("Play/Highscore/Level/Score"));
+            Assert.True(session.Shows("ui Play/Highscore/Level/Score \"" + score + "\""));
         }
     }
 

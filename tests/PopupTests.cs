@@ -185,6 +185,10 @@ public class PopupTests
             session.Run("tap Main/Top/Buttons/Play", "tap Play/Ads/Enabled", "wait 1");
             Assert.True(session.Shows("ui Error/Background/Error/Title \"Purchase failed\""));
             Assert.True(CApplication.AdsEnabledCheck());
+
+            // The popup's overlay takes a tap on what lies under it.
+            Assert.Contains("tap: not tappable Play/Ads/Enabled", session.Run("tap Play/Ads/Enabled", "wait 1"));
+            Assert.Single(session.Screen("ui Error/Background/Error/Title"));
             session.Run("back");
             Assert.False(session.Shows("ui Error"));
         }

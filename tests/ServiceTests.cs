@@ -52,10 +52,10 @@ public class ServiceTests
             Assert.Contains("store: purchase " + ProductAds + " not paid", session.Output());
             session.Run("wait 1");
             Assert.False(session.Shows("ui Wait"));
-            Assert.Contains("ui Error/Background/Error/Title \"Purchase failed\"", session.Screen());
+            Assert.True(session.Shows("ui Error/Background/Error/Title \"Purchase failed\""));
             session.Run("tap Error/Background/Error/Button", "wait 0.5");
             Assert.False(session.Shows("ui Error"));
-            Assert.Contains("ui Play/Ads/Enabled/Label \"No ads\"", session.Screen());
+            Assert.True(session.Shows("ui Play/Ads/Enabled/Label \"No ads\""));
             Assert.Contains("ad: interstitial shown", session.Run("tap Play/Button Play", "wait 1"));
         }
     }
@@ -136,16 +136,16 @@ public class ServiceTests
         using (Session session = SessionInCulture("fr-FR"))
         {
             session.Run("wait 9");
-            Assert.Contains("ui Main/Top/Buttons/Play/Label \"Jouer\"", session.Screen());
+            Assert.True(session.Shows("ui Main/Top/Buttons/Play/Label \"Jouer\""));
             session.Restart();
             session.Run("wait 9");
-            Assert.Contains("ui Main/Top/Buttons/Play/Label \"Jouer\"", session.Screen());
+            Assert.True(session.Shows("ui Main/Top/Buttons/Play/Label \"Jouer\""));
         }
 
         using (Session session = SessionInCulture("de-DE"))
         {
             session.Run("wait 9");
-            Assert.Contains("ui Main/Top/Buttons/Play/Label \"Play\"", session.Screen());
+            Assert.True(session.Shows("ui Main/Top/Buttons/Play/Label \"Play\""));
         }
     }
 
@@ -184,7 +184,7 @@ public class ServiceTests
             Assert.Equal(new[] { "CANCELED True", "ERROR True", "OK True", "OK False" }, seen);
 
             // Paid: the play menu says so and no ad comes before a game.
-            Assert.Contains("ui Play/Ads/Disabled/Label \"Premium\"", session.Screen());
+            Assert.True(session.Shows("ui Play/Ads/Disabled/Label \"Premium\""));
             Assert.False(session.Shows("Play/Ads/Enabled"));
             Assert.DoesNotContain("ad: interstitial shown", session.Run("tap Play/Button Play", "wait 1"));
         }

@@ -18,7 +18,7 @@ public class StorageTests
             string started = session.Run("wait 9", "tap Main/Top/Buttons/Play", "wait 2");
             Assert.DoesNotContain("audio: Main", started);
             Assert.True(session.Shows("ui Play/Button Play/Label \"Jouer\""));
-            Assert.Contains("ui Play/Highscore/Level/Score \"1234\"", session.Screen("Play/Highscore/Level/Score"));
+            Assert.True(session.Shows("ui Play/Highscore/Level/Score \"1234\""));
         }
     }
 

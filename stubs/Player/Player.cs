@@ -261,7 +261,8 @@ public class Player
         if (a_ui)
         {
             UILabel label = item.GetComponent<UILabel>();
-            a_lines.Add("ui " + a_path + (label != null ? " \"" + label.text + "\"" : string.Empty));
+            UIWidget widget = item.GetComponent<UIWidget>();
+            a_lines.Add("ui " + a_path + (label != null ? " \"" + label.text + "\"" : string.Empty) + (widget != null ? " " + ColorName(widget.color) : string.Empty));
         }
         SpriteRenderer sprite = item.GetComponent<SpriteRenderer>();
         if (sprite != null && sprite.enabled && sprite.sprite != null && sprite.color.a > 0f)
