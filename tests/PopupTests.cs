@@ -79,6 +79,7 @@ public class PopupTests
             SettingsOpen(session);
             Assert.Contains("Menu_Wait", session.Run("tap " + SETTINGS + "Buttons/Restore", "wait 0.1"));
             Assert.True(session.Shows("ui Wait"));
+            Assert.False(session.Shows("Wait/Background/Button Close"));
             session.Run("wait 1");
             Assert.False(session.Shows("ui Wait"));
             Assert.False(session.Shows("ui Error"));
