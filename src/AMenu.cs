@@ -186,6 +186,7 @@ public class AMenu : MonoBehaviour
         Sprite sprite = CSprite.ResourceLoad(a_spriteName);
         UI2DSprite ui = ChildFind<UI2DSprite>(a_uiName);
         ui.sprite2D = sprite;
+        m_sprite = sprite;
 
         float resolutionFactor = CApplication.ResolutionUiRatioGet();
         ui.width = (int)(sprite.textureRect.width * resolutionFactor);
@@ -203,6 +204,7 @@ public class AMenu : MonoBehaviour
         Sprite sprite = CSprite.ResourceLoad(a_spriteName);
         UI2DSprite ui = ChildFind<UI2DSprite>(a_uiName);
         ui.sprite2D = sprite;
+        m_sprite = sprite;
 
         float cameraFactor = CApplication.CameraUiSizeGet();
         float resolutionFactor = CApplication.ResolutionUiRatioGet();

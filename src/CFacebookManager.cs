@@ -103,6 +103,7 @@ public class CFacebookManager : TManagerSingleton<CFacebookManager>
 			LeaderboardInvalidate();
 			m_picturesCachedCount = 0;
 			m_loginDetected = false;
+			m_publishActionsAllowed = false;
 			FB.Logout();
 		}
 	}

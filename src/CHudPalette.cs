@@ -75,7 +75,7 @@ public class CHudPalette : CSprite
 
         Vector3 l_textBackgroundPosition = m_transform.position;
 
-        l_textBackgroundPosition.x += SOUND_PAN_MAX;
+        l_textBackgroundPosition.x += 0.8f;
 
         m_textBackground = AManager.Instantiate<CSprite>(m_game.m_spritePrefab, m_transform, l_textBackgroundPosition);
         m_textBackground.SpriteSet(l_atlas, "ChainCountBkg");

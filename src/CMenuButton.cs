@@ -108,7 +108,7 @@ public class CMenuButton : AMenu
         }
 
         Release();
-        m_dragged = false;
+        m_dragged = true;
     }
 
     protected void OnClick()

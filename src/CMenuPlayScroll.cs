@@ -98,8 +98,11 @@ public class CMenuPlayScroll : AMenu
         
         foreach (CMenuPlayScrollUser t_itemUser in t_itemUsers)
         {
-            DestroyImmediate(t_itemUser);
+            DestroyImmediate(t_itemUser.gameObject);
         }
+
+        m_itemCount         = 0;
+        m_itemAppendOffset  = 0.0f;
     }
     
 

@@ -56,7 +56,7 @@ public class CMusicManager : TManagerSingleton<CMusicManager>
 			Stop();
 			m_volume = a_volume;
 			m_source.clip = Resources.Load<AudioClip>("Musics/" + a_path);
-			m_source.volume = 0.0f;
+			m_source.volume = (a_fadingDuration > 0.0f) ? 0.0f : a_volume;
 			m_source.Play();
 			m_fader.Start(a_fadingDuration);
 			m_faderDuration = a_fadingDuration;
@@ -68,6 +68,11 @@ public class CMusicManager : TManagerSingleton<CMusicManager>
 	{
 		if (m_source == null || m_source.clip == null || !m_source.isPlaying)
 			return;
+		if (a_fadingDuration <= 0.0f)
+		{
+			Stop();
+			return;
+		}
 		m_volume = m_source.volume;
 		m_fader.Start(a_fadingDuration);
 		m_faderDuration = a_fadingDuration;

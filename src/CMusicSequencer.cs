@@ -195,7 +195,7 @@ public class CMusicSequencer : TManagerSingleton<CMusicSequencer>
             return;
         }
 
-        if (m_sourceCurrent.isPlaying)
+        if (m_sourceCurrent.isPlaying && a_fadingDuration > 0.0f)
         {
             m_faderVolume = m_sourceCurrent.volume;
             m_fader.Start(a_fadingDuration);

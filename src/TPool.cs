@@ -28,7 +28,7 @@ public class TPool<T> where T : AActor
     {
         for(int l_index = 0 ; l_index < m_instanceCountMax ; ++l_index)
         {
-            if (false == m_instances[l_index].ActivatedIs())
+            if (null != m_instances[l_index] && false == m_instances[l_index].ActivatedIs())
             {
                 return m_instances[l_index];
             }
@@ -41,7 +41,7 @@ public class TPool<T> where T : AActor
     {
         for(int l_index = 0 ; l_index < m_instanceCountMax ; ++l_index)
         {
-            if (m_instances[l_index].ActivatedIs())
+            if (null != m_instances[l_index] && m_instances[l_index].ActivatedIs())
             {
                 m_instances[l_index].ExplicitUpdate();
             }

@@ -57,6 +57,13 @@ public class FacebookTests
             Assert.False(session.Shows("User4"));
             Assert.True(session.Shows("Play/Leaderboard/Friends/View/Invite/Button"));
 
+            // Built again: the same rows in the same places, the old ones gone.
+            Vector3 invite = session.Player.UiFind("Play/Leaderboard/Friends/View/Invite").position;
+            session.Player.UiFind("Play/Leaderboard/Friends").GetComponent<CMenuPlayScroll>().Rebuild();
+            Assert.Single(session.Screen("Friends/View/User0/Rank"));
+            Assert.False(session.Shows("User4"));
+            Assert.Equal(invite, session.Player.UiFind("Play/Leaderboard/Friends/View/Invite").position);
+
             // Opened again: the friends at once, with the pictures kept from the first time.
             session.Run("tap Play/Top/Home", "tap Main/Top/Buttons/Play");
             Assert.Equal(4, session.Screen("/Photo/Yes").FindAll(line => line.Contains("Friends")).Count);

@@ -246,6 +246,21 @@ public class ServiceTests
             session.Run("wait 3");
             Assert.False(Source("CMusicSequencer", "NoMoreMoves").isPlaying);
             Assert.False(Source("CMusicSequencer", "Level06").isPlaying);
+
+            // Without a fade: the music starts at its volume, and stops at once.
+            CGameManager.Get().SequencePlayLevel();
+            session.Run("wait 1");
+            AudioSource[] sequencer = GameObject.Find("CMusicSequencer").transform.GetComponentsInChildren<AudioSource>(true);
+            Assert.Contains(sequencer, source => source.isPlaying);
+            CMusicSequencer.Get().Stop(0f);
+            session.Run("wait 0.1");
+            Assert.DoesNotContain(sequencer, source => source.isPlaying);
+            CMusicManager.Get().Play("Menu/Main", 0.6f, 0f);
+            session.Run("wait 0.1");
+            Assert.Equal(0.6f, Source("CMusicManager", "Main").volume, 3);
+            CMusicManager.Get().Stop(0f);
+            session.Run("wait 0.1");
+            Assert.Null(Source("CMusicManager", "Main"));
         }
     }
 }
