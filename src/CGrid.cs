@@ -1681,7 +1681,7 @@ public int CellSpecialExplode(int a_col, int a_row, int a_color, int a_chainCoun
 
 	if (0 <= a_col && a_col < COL_COUNT && 0 <= a_row && a_row < ROW_COUNT) {
 		CBlock block = m_cells[a_col][a_row];
-		if (null != block && block.ExplodableIs()) {
+		if (null != block && block.ExplodableIs() && !block.SelectedIs()) {
 			// Only special blocks increase the chain
 			if (TYPE_NONE != block.TypeGet()) {
 				chainCount++;

@@ -203,6 +203,26 @@ public class GameTests
         }
     }
 
+    // Job 5: a combo's line blocks sweep rows 0 and 1 while the player still holds a chain of eight there:
+    // the held blocks are spared, and released, the chain plays.
+    [Fact]
+    public void BonusSweepSparesTheHeldChain()
+    {
+        string[] rows = { "BOBOBOG", "OBOBOBG", "BOBOBOO", "OBOBOBR", "BOBOBOO", "VRVRGGR", "RVRVGGO" };
+        string[] types = { ".......", ".......", ".......", ".......", ".......", "....-..", "....-.." };
+        using (Session session = GameOpen(rows, types))
+        {
+            session.Run(Swipe(6, 4, 6, 3, 6, 2, 6, 1, 6, 0));
+            Hold(true, 0, 0, 1, 0, 2, 0, 3, 0, 3, 1, 2, 1, 1, 1, 0, 1);
+            string output = session.Run("wait 3");
+            Assert.Equal(8, CGrid.Get().CellsSelectedCount());
+            Release();
+            output += session.Run("wait 3");
+            Assert.DoesNotContain("error:", output);
+            Assert.Equal(13, Moves(session));
+        }
+    }
+
     // Job 6: the chain's column falls; its green block joins four greens: they explode by themselves,
     // scoring 5 x 3 x 2 (the first combo after a chain), without using a move.
     [Fact]
