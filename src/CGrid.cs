@@ -217,7 +217,7 @@ private int							m_selectionCount	= 0;
 
 /// @var m_selectionColorFlag
 /// Keep track of the actually possible colors for the selection.
-private int							m_selectionColorFlag = ~(1 << 6);
+private int							m_selectionColorFlag = CBlock.COLOR_FLAG_ALL;
 
 /// @var m_selectionAllowed
 /// Whether the selection is allowed.
@@ -399,7 +399,7 @@ protected override void Awake() {
 
 	m_mask = AManager.Instantiate<CSprite>(m_game.m_spritePrefab, m_transform, maskPosition);
 	m_mask.SpriteSet(m_game.AtlasGet(), "GameBkgMask");
-	m_mask.OrderSet(102);
+	m_mask.OrderSet((int)DSprite.EOrder.GRID_MASK);
 
 	// Block pool
 	m_blocks.Allocate(m_game.m_spritePrefab,
@@ -424,7 +424,7 @@ protected override void Awake() {
 
 	// Instantiate messages prefabs
 	m_message = AManager.Instantiate<CMessage>(m_game.m_spritePrefab, m_transform, m_transform.position);
-	m_message.OrderSet(1000);
+	m_message.OrderSet((int)DSprite.EOrder.MESSAGE);
 	m_message.Deactivate();
 
 	// No RECOLORING at the beginning
@@ -1190,12 +1190,12 @@ protected void CellsPrefill() {
         int tryingCount = 0;
         int colorFlagUnplayable = block.ColorFlagGet();
         while (0 < CellPlayableColorCheck(col, row, colorFlagUnplayable)) {
-          int colorNext = (block.ColorGet() + 1) % 6;
+          int colorNext = (block.ColorGet() + 1) % CBlock.COLOR_COUNT;
           block.ColorSet(colorNext);
           colorFlagUnplayable = block.ColorFlagGet();
 
           // Every color has been tried
-          if (6 <= ++tryingCount) {
+          if (CBlock.COLOR_COUNT <= ++tryingCount) {
             break;
           }
         }
@@ -1227,11 +1227,11 @@ protected bool CellsPlayableCheck(bool a_hintHighlight) {
 	for (int col = 0; col < COL_COUNT; ++col) {
 		for (int row = 0; row < ROW_COUNT; ++row) {
 			int colorFlag;
-			int score = CellPlayableCheck(col, row, out colorFlag);
-			if (CELLS_LENGTH_MIN <= score) {
+			int chainLength = CellPlayableCheck(col, row, out colorFlag);
+			if (CELLS_LENGTH_MIN <= chainLength) {
         // Perfect selection
-				if (score > m_cellsPlayableMaxLength) {
-					m_cellsPlayableMaxLength = score;
+				if (chainLength > m_cellsPlayableMaxLength) {
+					m_cellsPlayableMaxLength = chainLength;
 					m_cellsPlayableMaxCol = col;
 					m_cellsPlayableMaxRow = row;
 					m_cellsPlayableMaxColorFlag = colorFlag;
@@ -1241,8 +1241,8 @@ protected bool CellsPlayableCheck(bool a_hintHighlight) {
 
 				// Average selection
 				if (m_cellsPlayableAverageLength < CELLS_LENGTH_MIN
-					|| Mathf.Abs(score - preferedSelection) < Mathf.Abs(m_cellsPlayableAverageLength - preferedSelection)) {
-					m_cellsPlayableAverageLength = score;
+					|| Mathf.Abs(chainLength - preferedSelection) < Mathf.Abs(m_cellsPlayableAverageLength - preferedSelection)) {
+					m_cellsPlayableAverageLength = chainLength;
 					m_cellsPlayableAverageCol = col;
 					m_cellsPlayableAverageRow = row;
 					m_cellsPlayableAverageColorFlag = colorFlag;
@@ -1358,14 +1358,14 @@ protected bool CellsValidate() {
       int selectionHeight = CellsSelectedHeightFind();
 
       // Compare minimal range
-      int compareOffset = 3;
+      int bonusType = TYPE_SQUARE;
       if (selectionWidth > selectionHeight + 1) {
-        compareOffset = 1;
+        bonusType = TYPE_HORIZONTAL;
       } else if (selectionHeight > selectionWidth + 1) {
-        compareOffset = 2;
+        bonusType = TYPE_VERTICAL;
       }
 
-      m_cells[spawnCol][spawnRow].BonusAttach(compareOffset, color);
+      m_cells[spawnCol][spawnRow].BonusAttach(bonusType, color);
     } else {
       CAnalytics.EventLog("Ingame_Chain", "Chain_Type", "Ok");
       SoundPlayChainOk(m_blockSelected.ColorNameGet(), 0.0f, spawnCol);
@@ -1411,7 +1411,7 @@ protected bool CellsValidate() {
 	// Selection effect done in any case, does not change the selectable combo count
 	m_blockSelected = null;
 	m_selectionCount = 0;
-	m_selectionColorFlag = ~(1 << 6);
+	m_selectionColorFlag = CBlock.COLOR_FLAG_ALL;
 
 	// Indicate validiation result
 	return CELLS_LENGTH_MIN <= selectedCount;
@@ -1433,8 +1433,8 @@ protected void CellsSpecialPreExplode(int a_col, int a_row) {
 
 				default:
 					if (TYPE_CROSS == block.TypeGet() || TYPE_HORIZONTAL == block.TypeGet()) {
-						CellsSpecialPreExplodeLeft(a_col, a_row);
 						CellsSpecialPreExplodeRight(a_col, a_row);
+						CellsSpecialPreExplodeLeft(a_col, a_row);
 					}
 					if (TYPE_CROSS == block.TypeGet() || TYPE_VERTICAL == block.TypeGet()) {
 						CellsSpecialPreExplodeUp(a_col, a_row);
@@ -1462,17 +1462,17 @@ protected void CellsSpecialPreExplodeDown(int a_col, int a_row) {
 	}
 }
 
-/// @fn CellsSpecialPreExplodeLeft(int a_col, int a_row)
-/// Start to special explode all left blocks.
-protected void CellsSpecialPreExplodeLeft(int a_col, int a_row) {
+/// @fn CellsSpecialPreExplodeRight(int a_col, int a_row)
+/// Start to special explode all right blocks.
+protected void CellsSpecialPreExplodeRight(int a_col, int a_row) {
 	for (int col = a_col + 1; col < COL_COUNT; ++col) {
 		CellSpecialPreExplode(col, a_row);
 	}
 }
 
-/// @fn CellsSpecialPreExplodeRight(int a_col, int a_row)
-/// Start to special explode all right blocks.
-protected void CellsSpecialPreExplodeRight(int a_col, int a_row) {
+/// @fn CellsSpecialPreExplodeLeft(int a_col, int a_row)
+/// Start to special explode all left blocks.
+protected void CellsSpecialPreExplodeLeft(int a_col, int a_row) {
 	for (int col = a_col - 1; 0 <= col; --col) {
 		CellSpecialPreExplode(col, a_row);
 	}
@@ -1509,8 +1509,8 @@ protected void CellSpecialPreExplode(int a_col, int a_row) {
 
 				default:
 					if (TYPE_CROSS == block.TypeGet() || TYPE_HORIZONTAL == block.TypeGet()) {
-						CellsSpecialPreExplodeLeft(a_col, a_row);
 						CellsSpecialPreExplodeRight(a_col, a_row);
+						CellsSpecialPreExplodeLeft(a_col, a_row);
 					}
 					if (TYPE_CROSS == block.TypeGet() || TYPE_VERTICAL == block.TypeGet()) {
 						CellsSpecialPreExplodeUp(a_col, a_row);
@@ -1532,7 +1532,7 @@ public void BlockSpecialExplosionNotify(CBlock a_block) {
 	return;
 	}
 
-	SoundPlay("BonusExplode",0.6f,0,col);
+	SoundPlay("BonusExplode",DVolume.MEDIUM,0,col);
 	
 	int chainCount = a_block.SpecialExplosionChainCountGet();
 	if (CHAIN_COUNT_AWESOME < chainCount) {
@@ -1583,8 +1583,8 @@ public void BlockSpecialExplosionNotify(CBlock a_block) {
 		}
 	} else {
 		if (TYPE_CROSS == type || TYPE_HORIZONTAL == type) {
-			CellsSpecialExplodeLeft(col, row, color, chainCount);
 			CellsSpecialExplodeRight(col, row, color, chainCount);
+			CellsSpecialExplodeLeft(col, row, color, chainCount);
 			ExplosionSpawn(col, row, color, CExplosion.EDirection.LINE_HALF_LEFT,
 				col, chainCount);
 			ExplosionSpawn(col, row, color, CExplosion.EDirection.LINE_HALF_RIGHT,
@@ -1615,7 +1615,7 @@ protected void CellsSpecialExplodeUp(int a_col, int a_row, int a_color, int a_ch
 		chainCount = CellSpecialExplode(a_col, row, a_color, chainCount, delay);
 
 		// Effect delay due to propagation
-		delay += 0.12f;
+		delay += CBlock.EXPLOSION_SPECIAL_DELAY;
 	}
 }
 
@@ -1628,20 +1628,7 @@ protected void CellsSpecialExplodeDown(int a_col, int a_row, int a_color, int a_
 		chainCount = CellSpecialExplode(a_col, row, a_color, chainCount, delay);
 
 		// Effect delay due to propagation
-		delay += 0.12f;
-	}
-}
-
-/// @fn CellsSpecialExplodeLeft(int a_col, int a_row, int a_color, int a_chainCount)
-/// Start to special explode all left blocks.
-protected void CellsSpecialExplodeLeft(int a_col, int a_row, int a_color, int a_chainCount) {
-	int chainCount = a_chainCount;
-	float delay = 0.0f;
-	for (int col = a_col + 1; col < COL_COUNT; ++col) {
-		chainCount = CellSpecialExplode(col, a_row, a_color, chainCount, delay);
-
-		// Effect delay due to propagation
-		delay += 0.12f;
+		delay += CBlock.EXPLOSION_SPECIAL_DELAY;
 	}
 }
 
@@ -1650,11 +1637,24 @@ protected void CellsSpecialExplodeLeft(int a_col, int a_row, int a_color, int a_
 protected void CellsSpecialExplodeRight(int a_col, int a_row, int a_color, int a_chainCount) {
 	int chainCount = a_chainCount;
 	float delay = 0.0f;
+	for (int col = a_col + 1; col < COL_COUNT; ++col) {
+		chainCount = CellSpecialExplode(col, a_row, a_color, chainCount, delay);
+
+		// Effect delay due to propagation
+		delay += CBlock.EXPLOSION_SPECIAL_DELAY;
+	}
+}
+
+/// @fn CellsSpecialExplodeLeft(int a_col, int a_row, int a_color, int a_chainCount)
+/// Start to special explode all left blocks.
+protected void CellsSpecialExplodeLeft(int a_col, int a_row, int a_color, int a_chainCount) {
+	int chainCount = a_chainCount;
+	float delay = 0.0f;
 	for (int col = a_col - 1; 0 <= col; --col) {
 		chainCount = CellSpecialExplode(col, a_row, a_color, chainCount, delay);
 
 		// Effect delay due to propagation
-		delay += 0.12f;
+		delay += CBlock.EXPLOSION_SPECIAL_DELAY;
 	}
 }
 
@@ -1697,7 +1697,7 @@ public int CellSpecialExplode(int a_col, int a_row, int a_color, int a_chainCoun
 /// @fn CellsUnselect(void)
 /// Cancel the actual chain
 protected void CellsUnselect() {
-	AActor.SoundPlay("ChainCancel", 0.4f);
+	AActor.SoundPlay("ChainCancel", DVolume.LOW);
 	for (int col = 0; col < COL_COUNT; ++col) {
 		for (int row = 0; row < ROW_COUNT; ++row) {
 			CBlock block = m_cells[col][row];
@@ -1780,17 +1780,17 @@ protected void CellsRecolor() {
 		for (int row = 0; row < ROW_COUNT; ++row) {
 			CBlock block = m_cells[col][row];
 			if (null != block) {
-				int colorNext = Random.Range(0, 6);
+				int colorNext = Random.Range(0, CBlock.COLOR_COUNT);
 				block.Recolor(colorNext);
         int tryingCount = 0;
         int colorFlagUnplayable = block.ColorFlagGet();
         while (0 < CellPlayableColorCheck(col, row, colorFlagUnplayable)) {
-					colorNext = (block.ColorGet() + 1) % 6;
+					colorNext = (block.ColorGet() + 1) % CBlock.COLOR_COUNT;
 					block.ColorSet(colorNext);
           colorFlagUnplayable = block.ColorFlagGet();
 
           // Every color has been tried
-          if (6 <= ++tryingCount) {
+          if (CBlock.COLOR_COUNT <= ++tryingCount) {
             break;
           }
 				}
@@ -1873,14 +1873,14 @@ protected bool CellsComboValidate() {
 						int selectionHeight = CellsComboSearchedHeightFind();
 
 						// Compare minimal range
-						int compareOffset = 3;
+						int bonusType = TYPE_SQUARE;
 						if (selectionWidth > selectionHeight + 1) {
-						  compareOffset = 1;
+						  bonusType = TYPE_HORIZONTAL;
 						} else if (selectionHeight > selectionWidth + 1) {
-						  compareOffset = 2;
+						  bonusType = TYPE_VERTICAL;
 						}
 
-						m_cells[spawnCol][spawnRow].BonusAttach(compareOffset, color);
+						m_cells[spawnCol][spawnRow].BonusAttach(bonusType, color);
 					} else {
 						SoundPlayChainOk(cell.ColorNameGet(), COMBO_SHOW_DURATION, spawnCol);
 					}
@@ -2135,20 +2135,16 @@ protected void CellsHint(bool a_highlight) {
 	int col = m_cellsPlayableAverageCol;
 	int row = m_cellsPlayableAverageRow;
 	int colorFlag = m_cellsPlayableAverageColorFlag;
-	int length = m_cellsPlayableAverageLength;
-
-	bool highlight = a_highlight;
 
 	if (m_tutorial) {
 	  col = m_cellsPlayableMaxCol;
 	  row = m_cellsPlayableMaxRow;
 	  colorFlag = m_cellsPlayableMaxColorFlag;
-	  length = m_cellsPlayableMaxLength;
 	}
 
 	// Hint only when the player is done
-	if (highlight && 0 <= col && 0 <= row) {
-		int combo = CellComboValidate(col, row, colorFlag, false);
+	if (a_highlight && 0 <= col && 0 <= row) {
+		CellComboValidate(col, row, colorFlag, false);
 		CellComboHint(col, row);
 		CellsHintHighlightEnable();
 	} else {
@@ -2280,7 +2276,7 @@ private CBlock BlockSpawn(int a_col, int a_row, float a_depth, int a_type, int a
 		if (0 <= a_color) {
 			color = a_color;
 		} else {
-			color = Random.Range(0, 6);
+			color = Random.Range(0, CBlock.COLOR_COUNT);
 		}
 
 		// Relocating grid definition
@@ -2318,7 +2314,7 @@ private void BlockRelocate(CBlock a_block, int a_col, int a_row) {
 		m_selectionAllowed = false;
 		m_blockSelected = null;
 		m_selectionCount = 0;
-		m_selectionColorFlag = ~(1 << 6);
+		m_selectionColorFlag = CBlock.COLOR_FLAG_ALL;
 	}
 
 	// Move it
@@ -2472,7 +2468,7 @@ public static void SoundPlay(string a_name, float a_volume, float a_delay, int a
 	CSoundManager manager = TManagerSingleton<CSoundManager>.Get();
 	if (null != manager) {
 		float pan = (a_col - COL_COUNT_HALF) / COL_COUNT_HALF;
-		pan = Mathf.Clamp(pan, -0.8f, SOUND_PAN_MAX);
+		pan = Mathf.Clamp(pan, -SOUND_PAN_MAX, SOUND_PAN_MAX);
 
 		manager.Play(a_name, a_volume, a_delay, pan);
 	}
@@ -2480,22 +2476,22 @@ public static void SoundPlay(string a_name, float a_volume, float a_delay, int a
 
 /// @fn SoundPlayChainOk
 public static void SoundPlayChainOk(string a_color, float a_delay, int a_col) {
-  SoundPlay("ChainOk" + a_color, 0.4f, a_delay, a_col);
+  SoundPlay("ChainOk" + a_color, DVolume.LOW, a_delay, a_col);
 }
 
 /// @fn SoundPlayChainLong
 public static void SoundPlayChainLong(string a_color, float a_delay, int a_col) {
-  SoundPlay("ChainLong" + a_color, 0.4f, a_delay, a_col);
+  SoundPlay("ChainLong" + a_color, DVolume.LOW, a_delay, a_col);
 }
 
 /// @fn SoundPlayChainBest
 public static void SoundPlayChainBest(string a_color, float a_delay, int a_col) {
-  SoundPlay("ChainBest" + a_color, 0.4f, a_delay, a_col);
+  SoundPlay("ChainBest" + a_color, DVolume.LOW, a_delay, a_col);
 }
 
 /// @fn SoundPlayChainExplode
 public static void SoundPlayChainExplode(float a_delay, int a_col) {
-  SoundPlay("ChainExplode", 0.6f, a_delay, a_col);
+  SoundPlay("ChainExplode", DVolume.MEDIUM, a_delay, a_col);
 }
 #endregion
 ////////////////////////////////////////////////////////////////////////////////
