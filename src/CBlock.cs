@@ -475,7 +475,7 @@ public class CBlock : CSprite
     {
         int index = m_grid.CellsSelectedCount() - 1;
 
-        int part = Mathf.CeilToInt((float)(index / 8));
+        int part = Mathf.CeilToInt((float)(index / SOUND_SELECTION_COUNT));
         bool up = part % 2 == 0;
 
         int soundIndex = index % SOUND_SELECTION_COUNT;
@@ -483,7 +483,7 @@ public class CBlock : CSprite
 
         string soundName = "BlockSelect0" + soundIndexFinal;
 
-        AActor.SoundPlay(soundName, 0.85f, PositionGet());
+        AActor.SoundPlay(soundName, DVolume.HIGH, PositionGet());
 
         ScaleSet(SCALE_SELECTED);
 
@@ -651,12 +651,12 @@ public class CBlock : CSprite
     {
         base.Awake();
 
-        float randomSpeed = Random.Range(0.0f, 1.0f);
+        float terminatedColorStep = Random.Range(0.0f, 1.0f);
 
-        m_terminatedColor = Color.Lerp(TERMINATED_COLOR_MIN, TERMINATED_COLOR_MAX, randomSpeed);
+        m_terminatedColor = Color.Lerp(TERMINATED_COLOR_MIN, TERMINATED_COLOR_MAX, terminatedColorStep);
 
         m_spriteRenderer.sortingLayerName = "Sprites";
-        m_spriteRenderer.sortingOrder = 101;
+        m_spriteRenderer.sortingOrder = (int)DSprite.EOrder.GRID;
 
         m_selectionBrush = AManager.Instantiate<CBrush>(TManagerSingleton<CGameManager>.Get().m_spritePrefab, TSingleton<CGrid>.Get().TransformGet(), m_transform.position);
         m_selectionBrush.Deactivate();
@@ -664,7 +664,7 @@ public class CBlock : CSprite
 
     public override void ExplicitUpdate()
     {
-        float delta = 0.02f;
+        float delta = CTime.UPDATE_DURATION;
 
         StateChangeHandle();
 

@@ -133,14 +133,14 @@ public class CBrush : CSprite {
 			int neighbor = 0, neighborRotation = 0;
 			int l_analysis = l_grid.CellNeighborSelectionAnalyse(l_col, l_row, out neighbor, out neighborRotation);
 			if (l_analysis == 0) {
-				l_type = 0;
+				l_type = CBrush.TYPE_NEIGHBOR_0;
 			} else if (l_analysis == 1) {
-				l_type = 1;
+				l_type = CBrush.TYPE_NEIGHBOR_1;
 				l_rotate = neighborRotation * CMath.ANGLE_90;
 			} else if (l_analysis == 2) {
 				if (neighbor == 5
 					|| neighbor == 10) {
-					l_type = 2;
+					l_type = CBrush.TYPE_NEIGHBOR_2_0;
 					l_rotate = neighborRotation * CMath.ANGLE_90;
 				} else {
 					bool adjSelection = false;
@@ -162,9 +162,9 @@ public class CBrush : CSprite {
 						adjSelection = l_grid.CellSelectedIs(l_col + 1, l_row + 1);
 					}
 					if (adjSelection) {
-						l_type = 4;
+						l_type = CBrush.TYPE_NEIGHBOR_2_2;
 					} else {
-						l_type = 3;
+						l_type = CBrush.TYPE_NEIGHBOR_2_1;
 					}
 				}
 			} else if (l_analysis == 3) {
@@ -191,15 +191,15 @@ public class CBrush : CSprite {
 					adjSelection1 = l_grid.CellSelectedIs(l_col + 1, l_row + 1);
 				}
 				if (adjSelection0 && adjSelection1) {
-					l_type = 7;
+					l_type = CBrush.TYPE_NEIGHBOR_3_2;
 				}
 				else if (adjSelection1) {
-					l_type = 6;
+					l_type = CBrush.TYPE_NEIGHBOR_3_1;
 				}
 				else if (adjSelection0) {
-					l_type = 6; l_flip = true;
+					l_type = CBrush.TYPE_NEIGHBOR_3_1; l_flip = true;
 				} else {
-					l_type = 5;
+					l_type = CBrush.TYPE_NEIGHBOR_3_0;
 				}
 			} else if (l_analysis == 4) {
 				// Corner Analysis w/ Corner adjacent selections
@@ -256,7 +256,7 @@ public class CBrush : CSprite {
 		base.Awake();
 		// Core
 		m_spriteRenderer.sortingLayerName = "Sprites";
-		m_spriteRenderer.sortingOrder = 100;
+		m_spriteRenderer.sortingOrder = (int)DSprite.EOrder.BRUSH;
 	}
 	
 }

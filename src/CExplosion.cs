@@ -97,7 +97,7 @@ public class CExplosion : AActor {
 			m_brushTextureLength = BRUSH_TEXTURE_LENGTH_SQUARE_QUARTER;
 			m_brush.SpriteSet(s_spriteSquareQuarter);
 		}
-		m_brush.OrderSet(1 + a_chainCount);
+		m_brush.OrderSet((int)DSprite.EOrder.EXPLOSION + a_chainCount);
 		m_brush.ColorSet(CBlock.SpriteColorGet(a_color));
 		m_brush.AlphaSet(ALPHA);
 		m_brush.ScaleSet(0f);
@@ -132,8 +132,8 @@ public class CExplosion : AActor {
 		m_triggerRow = a_row;
 		if (m_direction == EDirection.LINE_HALF_DOWN || m_direction == EDirection.LINE_HALF_UP) {
 			m_triggerRow += m_direction == EDirection.LINE_HALF_UP ? 0.5f : -0.5f;
-		} else if (m_direction == EDirection.LINE_HALF_LEFT || (int) m_direction == 0) {
-			m_triggerCol += (int) m_direction == 0 ? 0.5f : -0.5f;
+		} else if (m_direction == EDirection.LINE_HALF_LEFT || m_direction == EDirection.LINE_HALF_RIGHT) {
+			m_triggerCol += m_direction == EDirection.LINE_HALF_RIGHT ? 0.5f : -0.5f;
 		}
 		// Run..
 		Activate();
@@ -153,7 +153,7 @@ public class CExplosion : AActor {
 	public override void ExplicitUpdate() {
 		switch (m_state) {
 			case EState.IN: {
-				float s = m_speed * 0.02f;
+				float s = m_speed * CTime.UPDATE_DURATION;
 				m_brushScale += s;
 				m_brushScale = Mathf.Min(m_brushScale, m_length);
 				m_brushScaleOpposite += s;
@@ -164,7 +164,7 @@ public class CExplosion : AActor {
 					if (l_axisRow) {
 						m_triggerRow += m_direction == EDirection.LINE_HALF_UP ? s : -s;
 					} else {
-						m_triggerCol += (int) m_direction == 0 ? s : -s;
+						m_triggerCol += m_direction == EDirection.LINE_HALF_RIGHT ? s : -s;
 					}
 					m_chainCount = m_grid.CellSpecialExplode(Mathf.RoundToInt(m_triggerCol), Mathf.RoundToInt(m_triggerRow), m_color, m_chainCount, 0f);
 				}
@@ -201,8 +201,8 @@ public class CExplosion : AActor {
 			int l_col = Mathf.RoundToInt(m_triggerCol);
 			int l_row = Mathf.RoundToInt(m_triggerRow);
 			Gizmos.color = Color.green;
-			if (l_col >= 0 && l_col < 7
-				&& l_row >= 0 && l_row < 7) {
+			if (l_col >= 0 && l_col < CGrid.COL_COUNT
+				&& l_row >= 0 && l_row < CGrid.ROW_COUNT) {
 				Gizmos.color = Color.red;
 			}
 			Vector3 p = TSingleton<CGrid>.Get().BottomLeftGet();

@@ -152,9 +152,9 @@ public class CPoints : AActor
             {
                 MoveUp();
 
-                float distanceNormalized = 1f - CMath.Normalize(m_stateTimer.Get(), FADE_OUT_DURATION);
-                float distance = CMath.Interpolate(distanceNormalized, 1f, 0f);
-                AlphaSet(distance);
+                float alphaNormalized = 1f - CMath.Normalize(m_stateTimer.Get(), FADE_OUT_DURATION);
+                float alpha = CMath.Interpolate(alphaNormalized, 1f, 0f);
+                AlphaSet(alpha);
 
                 if (m_stateTimer.OverIs() == true)
                 {
@@ -199,7 +199,7 @@ public class CPoints : AActor
     private void MoveUp()
     {
         Vector3 position = m_transform.position;
-        position.y += SPEED * 0.02f;
+        position.y += SPEED * CTime.UPDATE_DURATION;
         m_transform.position = position;
     }
 

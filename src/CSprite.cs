@@ -15,8 +15,7 @@ public class CSprite : AActor
     // SPRITE -------------------------------------------------
     public static Sprite ResourceLoad(string a_name)
     {
-        Sprite instance = Resources.Load<Sprite>("Sprites/" + CApplication.ResolutionNameGet() + "/" + a_name);
-        return instance;
+        return Resources.Load<Sprite>("Sprites/" + CApplication.ResolutionNameGet() + "/" + a_name);
     }
 
     public void SpriteLoad(string a_name)

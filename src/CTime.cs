@@ -17,9 +17,7 @@ public class CTime
 
     public static int MillisConvert(float a_time, bool a_assert)
     {
-        int timeMillis = (int)Mathf.Round(a_time * SECOND_TO_MILLIS);
-
-        return timeMillis;
+        return (int)Mathf.Round(a_time * SECOND_TO_MILLIS);
     }
 
     public void Update()
