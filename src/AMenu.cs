@@ -234,7 +234,7 @@ public class AMenu : MonoBehaviour
         CMusicManager musicManager = CMusicManager.Get();
         if (musicManager != null && musicManager.PlayingIs() == false)
         {
-            musicManager.Play("Menu/Main", 0.6f, 1f);
+            musicManager.Play("Menu/Main", DVolume.MEDIUM, 1f);
         }
     }
 
@@ -249,27 +249,27 @@ public class AMenu : MonoBehaviour
 
     public static void SoundPlayOk()
     {
-        SoundPlay("Ok", 0.6f);
+        SoundPlay("Ok", DVolume.MEDIUM);
     }
 
     public static void SoundPlayBack()
     {
-        SoundPlay("Back", 0.85f);
+        SoundPlay("Back", DVolume.HIGH);
     }
 
     public static void SoundPlayItem()
     {
-        SoundPlay("Item", 0.85f);
+        SoundPlay("Item", DVolume.HIGH);
     }
 
     public static void SoundPlayPopupOpen()
     {
-        SoundPlay("PopupOpen", 0.6f);
+        SoundPlay("PopupOpen", DVolume.MEDIUM);
     }
 
     public static void SoundPlayPopupClose()
     {
-        SoundPlay("PopupClose", 0.6f);        
+        SoundPlay("PopupClose", DVolume.MEDIUM);        
     }
     #endregion
     /* Sound */
@@ -278,8 +278,7 @@ public class AMenu : MonoBehaviour
 
     protected T ParentFind<T>() where T : MonoBehaviour
     {
-        T parent = NGUITools.FindInParents<T>(m_transform);
-        return parent;
+        return NGUITools.FindInParents<T>(m_transform);
     }
 
     protected T ChildFind<T>(string a_name) where T : MonoBehaviour
@@ -293,8 +292,7 @@ public class AMenu : MonoBehaviour
 
         if (child)
         {
-            T script = child.GetComponent<T>();
-            return script;
+            return child.GetComponent<T>();
         }
 
         return default(T);
@@ -307,8 +305,7 @@ public class AMenu : MonoBehaviour
 
     protected static T ComponentGet<T>(Transform a_transform) where T : MonoBehaviour
     {
-        T component = a_transform.GetComponent<T>();
-        return component;
+        return a_transform.GetComponent<T>();
     }
     #endregion
     /* Find */

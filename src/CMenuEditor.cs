@@ -13,8 +13,7 @@ public class CMenuEditor : TManagerSingleton<CMenuEditor>
 
         CCamera.Detect();
 
-        string nameCurrent = DResolution.NameGet(DResolution.EType.HD);
-        Load(nameCurrent);
+        Load(DResolution.NameGet(DResolution.EType.HD));
     }
 
     private const string ATLAS_CORE = "Core";

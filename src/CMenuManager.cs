@@ -153,11 +153,9 @@ public class CMenuManager : TManagerSingleton<CMenuManager>
 
     public void MenuOpen(CMenuManager.EMenu a_menu)
     {
-        int a = (int)a_menu;
-        string b = MENU_NAMES[a];
-        AMenu c = m_menuPrefabs[a];
+        int index = (int)a_menu;
 
-        MenuOpen(b, c);
+        MenuOpen(MENU_NAMES[index], m_menuPrefabs[index]);
     }
     #endregion
 
@@ -198,10 +196,8 @@ public class CMenuManager : TManagerSingleton<CMenuManager>
 
     public void PopupOpen(CMenuManager.EPopup a_popup, CMenuManager.EPopupContent a_content, bool a_animate, bool a_contentShow)
     {
-        int a = (int)a_popup;
-        string b = POPUP_NAMES[a];
-        CMenuPopup c = m_popupPrefabs[a];
-        PopupOpen(b, c, a_content, a_animate, a_contentShow);
+        int index = (int)a_popup;
+        PopupOpen(POPUP_NAMES[index], m_popupPrefabs[index], a_content, a_animate, a_contentShow);
     }
 
     public void PopupErrorOpen(string a_keyTitle, string a_keyDescription)
@@ -209,10 +205,8 @@ public class CMenuManager : TManagerSingleton<CMenuManager>
         m_errorKeyTitle = a_keyTitle;
         m_errorKeyDescription = a_keyDescription;
 
-        int a = (int)EPopup.ERROR;
-        string b = POPUP_NAMES[a];
-        CMenuPopup c = m_popupPrefabs[a];
-        PopupOpen(b, c, EPopupContent.ERROR, true, true);
+        int index = (int)EPopup.ERROR;
+        PopupOpen(POPUP_NAMES[index], m_popupPrefabs[index], EPopupContent.ERROR, true, true);
     }
 
     protected void PopupOpen(string a_name, CMenuPopup a_popup, CMenuManager.EPopupContent a_content, bool a_animate, bool a_contentShow)
@@ -270,10 +264,8 @@ public class CMenuManager : TManagerSingleton<CMenuManager>
     {
         CMenuPopup popup = PopupCurrentGet();
 
-        int a = (int)a_content;
-        string b = POPUP_CONTENT_NAMES[a];
-        AMenu c = m_popupContentPrefabs[a];
-        popup.ContentChange(b, c, a_contentShow);
+        int index = (int)a_content;
+        popup.ContentChange(POPUP_CONTENT_NAMES[index], m_popupContentPrefabs[index], a_contentShow);
     }
 
     public void PopupClose()
