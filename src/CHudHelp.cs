@@ -36,7 +36,7 @@ public class CHudHelp : CSprite
 
         CGameManager l_game = TManagerSingleton<CGameManager>.Get();
         CAtlas l_atlas = l_game.AtlasGet();
-        int l_order = 1001;
+        int l_order = (int)DSprite.EOrder.HUD;
 
         SpriteSet(l_atlas, "HelpBkg");
         OrderSet(l_order);

@@ -64,7 +64,7 @@ public class CHudLevel : CSprite
         m_level = a_level;
 
         //  Sorting order
-        int l_order = 1001;
+        int l_order = (int)DSprite.EOrder.HUD;
 
         //  Trail.
         Vector3 l_trailPosition = m_transform.position;

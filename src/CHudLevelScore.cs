@@ -43,7 +43,7 @@ public class CHudLevelScore : CHudScrollable
 
         //  Parameterize.
         CAtlas l_atlas = m_game.AtlasGet();
-        int l_order = 1001;
+        int l_order = (int)DSprite.EOrder.HUD;
 
         //  Level score
         Vector3 l_backgroundPosition = m_transform.position;
@@ -121,8 +121,7 @@ public class CHudLevelScore : CHudScrollable
 
         if (l_score != m_scoreLast)
         {
-            string l_captionNext = "" + l_score;
-            m_textScore.CaptionSet(l_captionNext);
+            m_textScore.CaptionSet("" + l_score);
 
             m_scoreLast = l_score;
         }

@@ -56,7 +56,7 @@ public class CHudLevels : AHud
 
         m_background = AManager.Instantiate<CSprite>(m_game.m_spritePrefab, this.m_transform, l_backgroundPosition);
         m_background.SpriteSet(l_atlas, "LevelBkg");
-        m_background.OrderSet(1001);
+        m_background.OrderSet((int)DSprite.EOrder.HUD);
 
         m_hudScrollPosition = m_transform.position;
         m_hudScrollPosition.x = SCORE_SCROLL_TARGET_X;
@@ -214,7 +214,7 @@ public class CHudLevels : AHud
         float l_objectiveNext = l_mode.ScoreObjectiveGet(l_levelNext);
 
         //  Move the score parent.
-        float l_scoreRatio = (float)(l_scoreNext - l_objectivePrevious)
+        float l_scoreRatio = (l_scoreNext - l_objectivePrevious)
             / (l_objectiveNext - l_objectivePrevious);
 
         float l_scrollXScoreNext = OFFSET
@@ -309,14 +309,12 @@ public class CHudLevels : AHud
             * l_scoreLevel;
         float l_scorePrevious = l_mode.ScoreObjectiveGet(l_scoreLevel - 1);
         float l_scoreNext = l_mode.ScoreObjectiveGet(l_scoreLevel);
-        float l_scoreRatio = (float)(a_score - l_scorePrevious)
+        float l_scoreRatio = (a_score - l_scorePrevious)
             / (l_scoreNext - l_scorePrevious);
 
-        float l_scrollX = OFFSET
+        return OFFSET
             + l_scrollXLevel
             + (l_scoreRatio * 3.25f);
-
-        return l_scrollX;
     }
     #endregion
 }

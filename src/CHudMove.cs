@@ -33,7 +33,7 @@ public class CHudMove : AHud
 
         m_background = AManager.Instantiate<CSprite>(m_game.m_spritePrefab, m_transform, l_backgroundPosition);
         m_background.SpriteSet(l_atlas, "MoveBkg");
-        m_background.OrderSet(1001);
+        m_background.OrderSet((int)DSprite.EOrder.HUD);
 
         Vector3 l_textPosition = m_transform.position;
         l_textPosition.x -= 1.0f;
@@ -66,8 +66,7 @@ public class CHudMove : AHud
 
         if (l_moveCount != m_moveCountLast)
         {
-            string l_captionNext = "" + l_moveCount;
-            m_text.CaptionSet(l_captionNext);
+            m_text.CaptionSet("" + l_moveCount);
 
             m_moveCountLast = l_moveCount;
         }

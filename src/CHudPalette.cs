@@ -52,7 +52,7 @@ public class CHudPalette : CSprite
 
         //  Parameterize.
         CAtlas l_atlas = m_game.AtlasGet();
-        int l_order = 1001;
+        int l_order = (int)DSprite.EOrder.HUD;
 
         Vector3 l_backgroundPosition = m_transform.position;
 
@@ -153,7 +153,7 @@ public class CHudPalette : CSprite
                 m_textMessage.ColorSet(DColor.ORANGE);
                 m_textMessage.Show();
             }
-            else if (l_count >= 7)
+            else if (l_count >= CGrid.CELLS_LENGTH_LONG)
             {
                 m_textMessage.CaptionSet("LONG CHAIN");
                 m_textMessage.ColorSet(l_colorSelected);

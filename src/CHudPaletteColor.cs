@@ -52,7 +52,7 @@ public class CHudPaletteColor : CSprite
         m_colorHidden = ((Color.white) * WHITE_INTENSITY);
 
         SpriteSet(a_sprite);
-        OrderSet(1001 + a_color + 2);
+        OrderSet((int)DSprite.EOrder.HUD + a_color + 2);
         ColorSet(m_colorShown);
         ScaleSet(1.0f);
 

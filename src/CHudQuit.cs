@@ -47,7 +47,7 @@ public class CHudQuit : AHud
 
         //  Parameterize.
         CAtlas l_atlas = m_game.AtlasGet();
-        int l_order = 1001;
+        int l_order = (int)DSprite.EOrder.HUD;
 
         Vector3 l_backgroundPosition = m_transform.position;
 

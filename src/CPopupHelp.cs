@@ -240,8 +240,7 @@ public class CPopupHelp : AMenu
             TextChange(m_textDescription, DText.Get(s_mode == EMode.HELP ? DESCRIPTION_KEYS_HELP[id] : DESCRIPTION_KEYS_TUTORIAL[id]));
         }
 
-        bool closeActive = s_mode == EMode.HELP;
-        PopupCloseActiveSet(closeActive);
+        PopupCloseActiveSet(s_mode == EMode.HELP);
 
         TextChange(m_pagesLabel, COLOR_GREEN + (m_pageIndex + 1) + COLOR_BLUE + "/" + PageCountGet());
     }

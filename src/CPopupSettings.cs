@@ -233,9 +233,7 @@ public class CPopupSettings : AMenu
 		{
 			// Read every frame, so the button hides soon after Logout takes effect. It is left
 			// unchanged when no Facebook manager exists.
-			bool bLoggedIs = oFacebookManager.LoggedIs();
-
-			NGUITools.SetActive(m_logout.gameObject, bLoggedIs);
+			NGUITools.SetActive(m_logout.gameObject, oFacebookManager.LoggedIs());
 		}
 	}
 
