@@ -190,7 +190,7 @@ public class AMode
 
         m_level++;
 
-        AActor.SoundPlay("LevelUp", 0.6f);
+        AActor.SoundPlay("LevelUp", DVolume.MEDIUM);
 
         m_game.SequencePlayLevel();
 

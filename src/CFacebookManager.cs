@@ -239,8 +239,7 @@ public class CFacebookManager : TManagerSingleton<CFacebookManager>
 		{
 			DebugLog(a_result.Text);
 			Dictionary<string, object> dictionary = Json.Deserialize(a_result.Text) as Dictionary<string, object>;
-			List<object> data = dictionary["data"] as List<object>;
-			return data;
+			return dictionary["data"] as List<object>;
 		}
 		return null;
 	}
@@ -273,8 +272,7 @@ public class CFacebookManager : TManagerSingleton<CFacebookManager>
 		if (a_result.Text != null)
 		{
 			DebugLog(a_result.Text);
-			Dictionary<string, object> dictionary = Json.Deserialize(a_result.Text) as Dictionary<string, object>;
-			return dictionary;
+			return Json.Deserialize(a_result.Text) as Dictionary<string, object>;
 		}
 		return null;
 	}

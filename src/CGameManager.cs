@@ -146,20 +146,20 @@ public class CGameManager : TManagerSingleton<CGameManager> {
 		m_grid = AManager.Instantiate<CGrid>(m_objectPrefab, m_transform, Vector3.down * 1.625f);
 		
 		// Game
-		float l_screenTopLeft = CCamera.HeightHalfGet();
+		float l_heightHalf = CCamera.HeightHalfGet();
 		float l_nonOverlay = CCamera.HeightHalfMinGet();
-		float l_middle = l_nonOverlay + (l_screenTopLeft - l_nonOverlay) * 0.5f;
-		float l_remainingCenter = l_nonOverlay + (l_screenTopLeft - l_nonOverlay) * 0.1f;
+		float l_middle = l_nonOverlay + (l_heightHalf - l_nonOverlay) * 0.5f;
+		float l_remainingCenter = l_nonOverlay + (l_heightHalf - l_nonOverlay) * 0.1f;
 		// HUD
 		m_hudQuit = AManager.Instantiate<CHudQuit>(m_objectPrefab, m_transform, CCamera.ScreenTopLeftGet());
 		m_hudPalette = AManager.Instantiate<CHudPalette>(m_spritePrefab, m_transform, Vector3.up * (l_remainingCenter - 1.3431f) + Vector3.left * 1.7f);
 		m_hudLevels = AManager.Instantiate<CHudLevels>(m_spritePrefab, m_transform, Vector3.up * 2);
 		m_hudHelp = AManager.Instantiate<CHudHelp>(m_spritePrefab, m_transform, Vector3.up * (l_middle - 1.3231f) + CCamera.ScreenRightGet());
 		
-		if (l_screenTopLeft > l_nonOverlay + KINDLY_COLORS_HEIGHT) {
+		if (l_heightHalf > l_nonOverlay + KINDLY_COLORS_HEIGHT) {
 			CSprite kindlyColors = AManager.Instantiate<CSprite>(m_spritePrefab, m_transform, Vector3.down * l_middle);
 			kindlyColors.SpriteSet(m_atlas, "KindlyColors");
-			kindlyColors.OrderSet(1001);
+			kindlyColors.OrderSet((int)DSprite.EOrder.HUD);
 		}
 		// State
 		m_state = EState.PLAYING;
@@ -203,7 +203,7 @@ public class CGameManager : TManagerSingleton<CGameManager> {
 						}
 						CApplication.Save();
 						SequencePlayNoMoreMoves();
-						StartCoroutine(PopupEndOpen(SOUND_PAN_DISTANCE));
+						StartCoroutine(PopupEndOpen(3.5f));
 						m_state = EState.OVER;
 					}
 				break;
@@ -262,11 +262,11 @@ public class CGameManager : TManagerSingleton<CGameManager> {
 		if (l_level >= MUSIC_INTRO_COUNT) {
 			l_key = MUSIC_INTRO_COUNT + (l_level - MUSIC_INTRO_COUNT) % (MUSIC_LOOP_COUNT);
 		}
-		TManagerSingleton<CMusicSequencer>.Get().Schedule("Level" + "0" + (l_key + 1), 0.85f, 1f, 1000, true);
+		TManagerSingleton<CMusicSequencer>.Get().Schedule("Level" + "0" + (l_key + 1), DVolume.HIGH, 1f, 1000, true);
 	}
 	
 	public void SequencePlayNoMoreMoves() {
-		TManagerSingleton<CMusicSequencer>.Get().Schedule("NoMoreMoves", 0.85f, 0f, 500, false);
+		TManagerSingleton<CMusicSequencer>.Get().Schedule("NoMoreMoves", DVolume.HIGH, 0f, 500, false);
 	
 	}
 	

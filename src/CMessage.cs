@@ -98,7 +98,7 @@ public class CMessage : CSprite
 
                 if (m_stateTimer.OverIs() == true)
                 {
-                    StateChange(EState.FADING_OUT, SHOW_DURATION_DEFAULT);
+                    StateChange(EState.FADING_OUT, FADE_OUT_DURATION);
                     return;
                 }
                 break;
@@ -108,9 +108,9 @@ public class CMessage : CSprite
             {
                 MoveUp();
 
-                float distanceNormalized = 1f - CMath.Normalize(m_stateTimer.Get(), FADE_OUT_DURATION);
-                float distance = CMath.Interpolate(distanceNormalized, 1f, 0f);
-                AlphaSet(distance);
+                float alphaNormalized = 1f - CMath.Normalize(m_stateTimer.Get(), FADE_OUT_DURATION);
+                float alpha = CMath.Interpolate(alphaNormalized, 1f, 0f);
+                AlphaSet(alpha);
 
                 if (m_stateTimer.OverIs() == true)
                 {

@@ -34,8 +34,7 @@ public class CMusicSequencer : TManagerSingleton<CMusicSequencer>
 
             if (m_timer.OverIs())
             {
-                double timeCurrent = AudioSettings.dspTime;
-                m_timeCurrent = timeCurrent + m_scheduleDelayFirst;
+                m_timeCurrent = AudioSettings.dspTime + m_scheduleDelayFirst;
                 m_sourceCurrent.clip = m_clipCurrent;
                 m_sourceCurrent.PlayScheduled(m_timeCurrent);
                 m_scheduleDelayFirst = -1.0f;

@@ -97,8 +97,7 @@ public class CSoundManager : TManagerSingleton<CSoundManager>
     {
         Unload(a_clips);
 
-        AudioClip[] instance = Resources.LoadAll<AudioClip>("Sounds/" + a_folder);
-        return instance;
+        return Resources.LoadAll<AudioClip>("Sounds/" + a_folder);
     }
 
     private void Unload(AudioClip[] a_clips)

@@ -22,13 +22,13 @@ public class DResolution
         UD
     }
 
-    public static string NameGet(EType l_resolution)
+    public static string NameGet(EType a_resolution)
     {
-        return NAMES[(int)l_resolution];
+        return NAMES[(int)a_resolution];
     }
 
-    public static float UiRatioGet(EType l_resolution)
+    public static float UiRatioGet(EType a_resolution)
     {
-        return UI_RATIOS[(int)l_resolution];
+        return UI_RATIOS[(int)a_resolution];
     }
 }
