@@ -1,4 +1,4 @@
-// Jobs 28-32: CMenuEditor, LanguageSelection, UIButtonActivate, BMenuIconLoading/BPersistent, TBufferCircular.
+// CMenuEditor, LanguageSelection, UIButtonActivate, BMenuIconLoading/BPersistent, TBufferCircular.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -27,7 +27,7 @@ public class ComponentTests
         return item;
     }
 
-    // Job 28: the start points the reference atlases and fonts at the screen's art; the menus and a game come up.
+    // The start points the reference atlases and fonts at the screen's art; the menus and a game come up.
     [Theory]
     [InlineData(480, 800, "HD")]
     [InlineData(720, 1280, "UD")]
@@ -85,7 +85,7 @@ public class ComponentTests
         return list;
     }
 
-    // Job 29: the list shows the languages with the current one chosen; choosing another switches the language.
+    // The list shows the languages with the current one chosen; choosing another switches the language.
     [Fact]
     public void LanguageSelectionListsAndSwitchesLanguage()
     {
@@ -124,7 +124,7 @@ public class ComponentTests
         }
     }
 
-    // Job 30: a tap on the button shows its target, or hides it when its state is off; no target, no change.
+    // A tap on the button shows its target, or hides it when its state is off; no target, no change.
     [Fact]
     public void ButtonActivateShowsAndHidesTarget()
     {
@@ -152,7 +152,7 @@ public class ComponentTests
         }
     }
 
-    // Job 31: the loading icon turns 220 degrees a second clockwise; a persistent object outlives a scene load.
+    // The loading icon turns 220 degrees a second clockwise; a persistent object outlives a scene load.
     [Fact]
     public void IconLoadingTurnsAndPersistentSurvivesSceneLoad()
     {
@@ -176,7 +176,7 @@ public class ComponentTests
         }
     }
 
-    // Job 32: written values read back in order, oldest first.
+    // Written values read back in order, oldest first.
     [Fact]
     public void BufferCircularReadsWhatWasWritten()
     {

@@ -1,4 +1,4 @@
-// Jobs 19-21 (Facebook sign-in, leaderboard, invite, share and logout) and the parsing of the answers.
+// Facebook sign-in, leaderboard, invite, share and logout, and the parsing of the answers.
 using System.IO;
 using UnityEngine;
 using Xunit;

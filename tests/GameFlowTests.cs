@@ -1,4 +1,4 @@
-// Jobs 9-12 (the end, quit and help in game, the tutorial, the saved game) and the rules of moves,
+// The end, quit and help in game, the tutorial, the saved game, and the rules of moves,
 // the end and the single continue.
 using System;
 using System.Collections.Generic;

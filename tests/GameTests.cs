@@ -1,4 +1,4 @@
-// Jobs 4-8 (chains, bonus blocks, combos, levels, hints and deadlock), played on known grids that the
+// Chains, bonus blocks, combos, levels, hints and deadlock, played on known grids that the
 // game resumes from a saved game, as a person sees them on the player's screen.
 using System.Collections.Generic;
 using System.Globalization;
@@ -164,7 +164,7 @@ public class GameTests
         return seen;
     }
 
-    // Job 4: five fitting blocks explode, score by colour (R 5, V 0), show the points and use a move;
+    // Five fitting blocks explode, score by colour (R 5, V 0), show the points and use a move;
     // four are cancelled.
     [Fact]
     public void ChainOfFiveExplodesScoresAndUsesMove()
@@ -186,7 +186,7 @@ public class GameTests
         }
     }
 
-    // Job 5: a long chain (7, wider than high) leaves a line block; a column block in it sweeps its column,
+    // A long chain (7, wider than high) leaves a line block; a column block in it sweeps its column,
     // catching a line block (chain 2), whose row catches a column block (3), whose column catches a square (4).
     [Fact]
     public void LongChainLeavesBonusAndBonusesSweepInChain()
@@ -203,7 +203,7 @@ public class GameTests
         }
     }
 
-    // Job 5: a combo's line blocks sweep rows 0 and 1 while the player still holds a chain of eight there:
+    // A combo's line blocks sweep rows 0 and 1 while the player still holds a chain of eight there:
     // the held blocks are spared, and released, the chain plays.
     [Fact]
     public void BonusSweepSparesTheHeldChain()
@@ -223,7 +223,7 @@ public class GameTests
         }
     }
 
-    // Job 6: the chain's column falls; its green block joins four greens: they explode by themselves,
+    // The chain's column falls; its green block joins four greens: they explode by themselves,
     // scoring 5 x 3 x 2 (the first combo after a chain), without using a move.
     [Fact]
     public void FallIntoSameColourGroupExplodesAsCombo()
@@ -240,7 +240,7 @@ public class GameTests
         }
     }
 
-    // Job 7: 390 + 15 passes the first objective (400): level 2, 15 more moves, the level-up sound and the
+    // 390 + 15 passes the first objective (400): level 2, 15 more moves, the level-up sound and the
     // level's music; the trail scrolls and lights level 2; the record (395) is beaten.
     [Fact]
     public void ObjectiveReachedGivesNextLevel()
@@ -279,7 +279,7 @@ public class GameTests
         }
     }
 
-    // Job 8: a grid with no chain (blue/orange checkerboard) is recoloured into a playable one; after
+    // A grid with no chain (blue/orange checkerboard) is recoloured into a playable one; after
     // 10 s without play the suggested chain blinks.
     [Fact]
     public void DeadlockRecolouredAndHintBlinksAfterTenSeconds()

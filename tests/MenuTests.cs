@@ -1,4 +1,4 @@
-// Jobs 1-3: the start, the main menu and the play menu, and the rules of the invitations.
+// The start, the main menu and the play menu, and the rules of the invitations.
 using System.Globalization;
 using UnityEngine;
 using Xunit;

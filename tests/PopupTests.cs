@@ -1,4 +1,4 @@
-// Jobs 13-18: the settings, like, help, credits, error and invitation popups, and the rules behind them.
+// The settings, like, help, credits, error and invitation popups, and the rules behind them.
 using System.Globalization;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 22-26 (no-ads purchase, interstitial ads, analytics, sound and music, languages) and the rules under them.
+// No-ads purchase, interstitial ads, analytics, sound and music, languages, and the rules under them.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 27 (settings and highscore kept between runs) and the integrity checks of the kept files.
+// Settings and highscore kept between runs, and the integrity checks of the kept files.
 using System.IO;
 using Xunit;
 
