@@ -756,9 +756,6 @@ public class CBlock : CSprite
 
             case EState.FALLING:
             {
-                Vector3 direction = m_positionDestination - m_transform.position;
-                direction.Normalize();
-
                 Vector3 position = m_transform.position;
                 position.y -= m_speed * delta;
                 position.z -= m_speed * delta;

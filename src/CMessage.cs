@@ -137,7 +137,7 @@ public class CMessage : CSprite
         if (m_type != EType.NO_MORE_MOVE)
         {
             Vector3 position = m_transform.position;
-            position.y += SPEED * 0.02f;
+            position.y += SPEED * CTime.UPDATE_DURATION;
             m_transform.position = position;
         }
     }
